@@ -7,7 +7,6 @@ using System.Net;
 using System.Windows.Forms;
 using log4net;
 using Brarivik.Protocols.Dcp;
-using Brarivik.Protocols.Dcp.Types;
 using static System.Math;
 
 namespace Brarivik.ServiceTool {

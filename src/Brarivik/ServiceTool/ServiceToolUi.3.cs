@@ -20,7 +20,6 @@ using Brarivik.Common.Types;
 using Brarivik.Protocols.Dcp;
 using Brarivik.Protocols.Dcp.Entities;
 using Brarivik.Protocols.Ibtp;
-using Brarivik.Protocols.Mtxp.Scan.Entities;
 using Brarivik.ServiceTool.Properties;
 
 namespace Brarivik.ServiceTool
@@ -36,6 +35,24 @@ namespace Brarivik.ServiceTool
 			}
 
 			public string Label
+			{
+				get;
+				set;
+			}
+
+			public string Key
+			{
+				get;
+				set;
+			}
+
+			public string TextId
+			{
+				get;
+				set;
+			}
+
+			public int TextWidth
 			{
 				get;
 				set;
@@ -414,7 +431,7 @@ namespace Brarivik.ServiceTool
 			}
 			this.ScanningFinished(false);
 			this._dcpCommunication.CloseAllNetworkCards();
-			this.SaveSettings();
+			SaveSettings();
 		}
 
 		/// <summary>

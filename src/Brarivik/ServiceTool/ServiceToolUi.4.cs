@@ -15,22 +15,9 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 using Brarivik.Argee;
-using Brarivik.Argee.Explicit;
 using Brarivik.Argee.ProgramDownload;
-using Brarivik.BeepCommunication;
 using Brarivik.Common.Types;
-using Brarivik.Protocols.Dhcp.EventArgs;
 using Brarivik.Protocols.Ibtp;
-using Brarivik.Protocols.Ibtp.Configuration;
-using Brarivik.Protocols.Ibtp.Constants;
-using Brarivik.Protocols.Ibtp.EventArgs;
-using Brarivik.Protocols.Ibtp.Frame;
-using Brarivik.Protocols.Mtxp.Explicit;
-using Brarivik.Protocols.Mtxp.FrameConverter;
-using Brarivik.Protocols.Mtxp.Scan.NetworkScan;
-using Brarivik.Protocols.Rpi;
-using Brarivik.Protocols.Rpi.Constants;
-using Brarivik.Protocols.Rpi.Frame;
 using Brarivik.ServiceTool.Properties;
 
 namespace Brarivik.ServiceTool

@@ -8,7 +8,6 @@ using System.Threading;
 using Microsoft.Win32;
 using System.Reflection;
 using System.Windows.Forms.PropertyGridInternal;
-using Brarivik.Protocols.Dcp.Discovery;
 using Brarivik.Protocols.Ibtp;
 using Brarivik.Protocols.Dcp;
 using Brarivik.Protocols.Dhcp.Server;
@@ -16,9 +15,7 @@ using Brarivik.Protocols.Mtxp.Scan;
 using Brarivik.Common.Types;
 using Brarivik.Common.Logging;
 using Brarivik.Argee;
-using Brarivik.ServiceTool.Controls;
 using Brarivik.ServiceTool.Properties;
-using Brarivik.ServiceTool.UpdaterToolIntegration;
 using log4net;
 
 namespace Brarivik.ServiceTool

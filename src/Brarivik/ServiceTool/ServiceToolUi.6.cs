@@ -8,29 +8,10 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Brarivik.BeepCommunication.Commands;
-using Brarivik.BeepCommunication.Entities;
 using Brarivik.Common.Types;
-using Brarivik.DhcpServer;
-using Brarivik.Hardware;
-using Brarivik.Networking;
-using Brarivik.Protocols.Dcp.Entities.Blocks;
 using Brarivik.Protocols.Dcp.Entities;
-using Brarivik.Protocols.Dhcp.Entities;
-using Brarivik.Protocols.Tcp.Types;
-using Brarivik.Scanner;
 using Brarivik.ServiceTool.Properties;
-using Brarivik.Updates;
 using Brarivik.EthernetIpTool;
-using Brarivik.ServiceTool.Ui.Steps.MacChange;
-using Brarivik.ServiceTool.Ui.Steps.Argee;
-using Brarivik.ServiceTool.Ui.Steps.Beep;
-using Brarivik.ServiceTool.Ui.Steps.Configuration;
-using ConfigurationViewModel = Brarivik.ServiceTool.Ui.Steps.Configuration.ViewModels.ConfigurationViewModel;
-using MacChangeViewModel = Brarivik.ServiceTool.Ui.Steps.MacChange.ViewModels.MacChangeViewModel;
-using ArgeeStepViewModel = Brarivik.ServiceTool.Ui.Steps.Argee.ViewModels.ArgeeStepViewModel;
-using BiBeepStepViewModel = Brarivik.ServiceTool.Ui.Steps.Beep.ViewModels.BiBeepStepViewModel;
-using Brarivik.BeepCommunication;
 
 namespace Brarivik.ServiceTool
 {

@@ -11,20 +11,13 @@ using System.Reflection;
 using System.Windows.Forms;
 using log4net;
 using Brarivik.Argee;
-using Brarivik.ArgeeCommunication.DataObjects;
-using Brarivik.BeepCommunication;
-using Brarivik.BeepCommunication.DataObjects;
 using Brarivik.Common.Logging;
 using Brarivik.Common.Types;
 using Brarivik.Protocols.Dcp;
 using Brarivik.Protocols.Dcp.Entities;
-using Brarivik.Protocols.Dcp.EventArguments;
 using Brarivik.Protocols.Ibtp;
-using Brarivik.Protocols.Mtxp.Commands.Commands;
 using Brarivik.Protocols.Mtxp.Scan;
-using Brarivik.Protocols.Mtxp.Scan.Entities;
 using Brarivik.ServiceTool.Properties;
-using Brarivik.ArgeeCommunication.EventArguments;
 
 namespace Brarivik.ServiceTool
 {
@@ -47,8 +40,6 @@ namespace Brarivik.ServiceTool
 		private bool _dcpScanEnabled = true;
 
 		private bool _ibtpScanEnabled = true;
-
-		private bool _mtxpScanEnabled = true;
 
 		private bool _argeeScanEnabled = true;
 
@@ -247,7 +238,7 @@ namespace Brarivik.ServiceTool
 			this.ActiveControl = this._listView;
 			this.CheckButtons();
 			this.AdjustIpatWindowWith(false);
-			this.SetDoubleBuffered(this._listView);
+			SetDoubleBuffered(this._listView);
 			this._activePlcConnectionForm = new ActivePlcConnectionForm();
 			this._mainFormInitialized = true;
 		}
