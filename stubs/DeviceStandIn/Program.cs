@@ -18,6 +18,8 @@ namespace DeviceStandIn
                 device.Print("-", "ready: " + device["type"] + device["mtxptype"]);
             }
             // Responders are started here, one per protocol.
+            DcpResponder.Start(devices);
+            DhcpClient.Start(devices);
             Thread.Sleep(Timeout.Infinite);
         }
     }
