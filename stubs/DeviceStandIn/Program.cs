@@ -18,6 +18,9 @@ namespace DeviceStandIn
                 device.Print("-", "ready: " + device["type"] + device["mtxptype"]);
             }
             // Responders are started here, one per protocol.
+            IbtpResponder.Start(devices);
+            MtxpResponder.Start(devices);
+            EipResponder.Start(devices);
             Thread.Sleep(Timeout.Infinite);
         }
     }

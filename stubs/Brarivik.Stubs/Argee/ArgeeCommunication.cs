@@ -2,8 +2,11 @@
 // writes of the adapter's IBTP communication.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Text;
+using Brarivik.Common.Logging;
 using Brarivik.Common.Types;
 using Brarivik.Protocols.Ibtp;
 
@@ -52,23 +55,68 @@ namespace Brarivik.Argee
         public ArgeeDevice ArgeeDevice { get; }
     }
 
+    /// <summary>
+    /// The data of ARGEE GOM requests: [length][session id, UTF-8][value].
+    /// </summary>
+    public static class ArgeeData
+    {
+        public static byte[] WithSession(string sessionId, byte[] value)
+        {
+            var session = Encoding.UTF8.GetBytes(sessionId);
+            return new[] { (byte)session.Length }.Concat(session).Concat(value).ToArray();
+        }
+
+        /// <summary>
+        /// The value after the session id; sessionId is "" when data is empty.
+        /// </summary>
+        public static byte[] SplitSession(byte[] data, out string sessionId)
+        {
+            var length = data.Length == 0 ? 0 : Math.Min(data[0], data.Length - 1);
+            sessionId = Encoding.UTF8.GetString(data, Math.Min(1, data.Length), length);
+            return data.Skip(1 + length).ToArray();
+        }
+    }
+
     public class ArgeeCommunicationManager
     {
         public ArgeeCommunicationManager(Dictionary<IPAddress, IbtpCommunication> ibtpCommunications)
         {
-            throw new NotImplementedException();
+            UpdateArgeeCommunicationList(ibtpCommunications);
         }
 
         public Dictionary<IPAddress, ArgeeCommunication> ArgeeCommunications { get; } = new Dictionary<IPAddress, ArgeeCommunication>();
 
+        /// <summary>
+        /// Keeps the ARGEE communication of every adapter whose IBTP communication is unchanged.
+        /// </summary>
         public void UpdateArgeeCommunicationList(Dictionary<IPAddress, IbtpCommunication> ibtpCommunications)
         {
-            throw new NotImplementedException();
+            foreach (var ip in ArgeeCommunications.Keys.Where(ip => !ibtpCommunications.ContainsKey(ip) || ibtpCommunications[ip] != ArgeeCommunications[ip].IbtpCommunication).ToList())
+            {
+                ArgeeCommunications.Remove(ip);
+            }
+            foreach (var pair in ibtpCommunications.Where(p => !ArgeeCommunications.ContainsKey(p.Key)))
+            {
+                ArgeeCommunications[pair.Key] = new ArgeeCommunication(pair.Value);
+            }
         }
     }
 
     public class ArgeeCommunication
     {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(ArgeeCommunication));
+
+        /// <summary>
+        /// The login session of this adapter: its IP as text.
+        /// </summary>
+        private readonly string _sessionId;
+
+        public ArgeeCommunication(IbtpCommunication ibtpCommunication)
+        {
+            IbtpCommunication = ibtpCommunication;
+            _sessionId = ibtpCommunication.NetworkAdapterIp.ToString();
+        }
+
         public enum TryToLoginResult
         {
             Valid,
@@ -86,66 +134,136 @@ namespace Brarivik.Argee
         }
 
         public event EventHandler<ArgeeDeviceEventArgs> FoundNewArgeeDeviceEventHandler;
+        // Send errors are reported by the IbtpCommunication that carries the requests.
+#pragma warning disable CS0067
         public event EventHandler<ErrorMessagesEventArgs> ErrorMessagesEventHandler;
+#pragma warning restore CS0067
         public event NeedPasswordForArgeeDeviceEventDelegate NeedPasswordForArgeeDeviceEventHandler;
+
+        internal IbtpCommunication IbtpCommunication { get; }
 
         public bool TryIsLocked(PhysicalAddress mac, IPAddress ip, out bool isLocked)
         {
-            throw new NotImplementedException();
+            var value = Read(mac, ip, GomObjects.ArgeeLockState);
+            isLocked = value != null && value.Length > 0 && value[0] == 1;
+            if (value == null)
+            {
+                return false;
+            }
+            var locked = isLocked;
+            RaiseFound(mac, ip, d => d.IsLocked = locked);
+            return true;
         }
 
+        /// <summary>
+        /// Reads whether the program runs; true when the device answered.
+        /// </summary>
         public bool GetProgramState(PhysicalAddress mac, IPAddress ip)
         {
-            throw new NotImplementedException();
+            var value = Read(mac, ip, GomObjects.ArgeeProgramState);
+            if (value == null)
+            {
+                return false;
+            }
+            RaiseFound(mac, ip, d => d.IsRunning = value.Length > 0 && value[0] == 2);
+            return true;
         }
 
         public bool TryGetArgeeProjectTitle(PhysicalAddress mac, IPAddress ip, out string title)
         {
-            throw new NotImplementedException();
+            title = ReadText(mac, ip, GomObjects.ArgeeProjectTitle);
+            if (title == null)
+            {
+                return false;
+            }
+            var text = title;
+            RaiseFound(mac, ip, d => d.ProjectTitle = text);
+            return true;
         }
 
         public bool TryGetArgeeProgramVersion(PhysicalAddress mac, IPAddress ip, out string programVersion)
         {
-            throw new NotImplementedException();
+            programVersion = ReadText(mac, ip, GomObjects.ArgeeProgramVersion);
+            if (programVersion == null)
+            {
+                return false;
+            }
+            var number = int.TryParse(programVersion, out var n) ? n : (int?)null;
+            RaiseFound(mac, ip, d => d.ProgramVersion = number);
+            return true;
         }
 
         public bool TryGetArgeeKernelVersion(PhysicalAddress mac, IPAddress ip, out Version version)
         {
-            throw new NotImplementedException();
+            return TryGetKernelVersion(mac, ip, GomObjects.ArgeeKernelVersion, out version);
         }
 
         public bool TryGetArgeeKernelVersionNew(PhysicalAddress mac, IPAddress ip, out Version version)
         {
-            throw new NotImplementedException();
+            return TryGetKernelVersion(mac, ip, GomObjects.ArgeeKernelVersionNew, out version);
         }
 
+        /// <summary>
+        /// Whether this adapter's session is the device's current login; true when answered.
+        /// </summary>
         public bool TryIsLoginValid(PhysicalAddress mac, IPAddress ip, out TryIsLoginValidResult result)
         {
-            throw new NotImplementedException();
+            var answer = IbtpCommunication.Request(mac, ip, IbtpCommands.GomRead, GomObjects.ArgeeLoginValid, ArgeeData.WithSession(_sessionId, new byte[0]));
+            if (answer == null || answer.Data.Length == 0)
+            {
+                result = TryIsLoginValidResult.NoAnswer;
+                return false;
+            }
+            var valid = answer.Data[0] == IbtpStatus.Ok && answer.Data.Length > 1 && answer.Data[1] == 1;
+            result = valid ? TryIsLoginValidResult.Valid : TryIsLoginValidResult.Invalid;
+            return answer.Data[0] == IbtpStatus.Ok;
         }
 
         /// <summary>
         /// Logs in with this adapter as the session; asks NeedPasswordForArgeeDeviceEventHandler
-        /// for the password when the device wants one. Tries up to n times while the device
-        /// answers that another application is logged in.
+        /// for the password when the device wants one. Sends each login up to n times while the
+        /// device does not answer.
         /// </summary>
         public TryToLoginResult TryToLogIn(PhysicalAddress mac, IPAddress ip, int n)
         {
-            throw new NotImplementedException();
+            var status = Login(mac, ip, _sessionId, "", n);
+            if (status == IbtpStatus.PasswordNeeded)
+            {
+                var args = new NeedPasswordEventArgs(mac, ip);
+                NeedPasswordForArgeeDeviceEventHandler?.Invoke(this, args);
+                if (args.Password == null)
+                {
+                    return TryToLoginResult.Invalid;
+                }
+                status = Login(mac, ip, _sessionId, args.Password, n);
+            }
+            Log.Debug($"ARGEE login at {mac} ({ip}): status {status}");
+            switch (status)
+            {
+                case null:
+                    return TryToLoginResult.NoAnswer;
+                case IbtpStatus.Ok:
+                    return TryToLoginResult.Valid;
+                case IbtpStatus.WrongPassword:
+                case IbtpStatus.PasswordNeeded:
+                    return TryToLoginResult.Invalid;
+                default:
+                    return TryToLoginResult.ErrorResponse;
+            }
         }
 
         /// <summary>
         /// Sends a login request without password for the given session id; a session id that
-        /// is not this adapter's ends this adapter's session.
+        /// is not this adapter's ends this adapter's session. True when the device answered.
         /// </summary>
         public bool SendLoginRequest(PhysicalAddress mac, IPAddress ip, string sourceIp)
         {
-            throw new NotImplementedException();
+            return Login(mac, ip, sourceIp, "", 1) != null;
         }
 
         public bool SetLockState(PhysicalAddress mac, IPAddress ip, bool newLockState)
         {
-            throw new NotImplementedException();
+            return Write(mac, ip, GomObjects.ArgeeSetLock, new[] { (byte)(newLockState ? 1 : 0) }) == IbtpStatus.Ok;
         }
 
         /// <summary>
@@ -153,7 +271,7 @@ namespace Brarivik.Argee
         /// </summary>
         public bool SetProgramState(PhysicalAddress mac, IPAddress ip, bool enable)
         {
-            throw new NotImplementedException();
+            return Write(mac, ip, GomObjects.ArgeeSetProgramState, new[] { (byte)(enable ? 1 : 0) }) == IbtpStatus.Ok;
         }
 
         /// <summary>
@@ -161,7 +279,68 @@ namespace Brarivik.Argee
         /// </summary>
         public bool WriteProgram(PhysicalAddress mac, IPAddress ip, byte[] program)
         {
-            throw new NotImplementedException();
+            return Write(mac, ip, GomObjects.ArgeeProgramWrite, program) == IbtpStatus.Ok;
+        }
+
+        private bool TryGetKernelVersion(PhysicalAddress mac, IPAddress ip, uint gomUid, out Version version)
+        {
+            version = null;
+            var text = ReadText(mac, ip, gomUid);
+            if (text == null || !Version.TryParse(text, out version))
+            {
+                return false;
+            }
+            var kernel = version;
+            RaiseFound(mac, ip, d => d.KernelVersion = kernel);
+            return true;
+        }
+
+        private byte? Login(PhysicalAddress mac, IPAddress ip, string sessionId, string password, int tries)
+        {
+            for (var i = 0; i < tries; i++)
+            {
+                var answer = IbtpCommunication.Request(mac, ip, IbtpCommands.GomWrite, GomObjects.ArgeeLogin, ArgeeData.WithSession(sessionId, Encoding.UTF8.GetBytes(password)));
+                if (answer != null && answer.Data.Length > 0)
+                {
+                    return answer.Data[0];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The value of an ok answer to a GOM read; null when there is none.
+        /// </summary>
+        private byte[] Read(PhysicalAddress mac, IPAddress ip, uint gomUid)
+        {
+            var answer = IbtpCommunication.Request(mac, ip, IbtpCommands.GomRead, gomUid, new byte[0]);
+            if (answer == null || answer.Data.Length == 0 || answer.Data[0] != IbtpStatus.Ok)
+            {
+                return null;
+            }
+            return answer.Data.Skip(1).ToArray();
+        }
+
+        private string ReadText(PhysicalAddress mac, IPAddress ip, uint gomUid)
+        {
+            var value = Read(mac, ip, gomUid);
+            return value == null ? null : Encoding.UTF8.GetString(value);
+        }
+
+        /// <summary>
+        /// The status of the answer to a GOM write under this adapter's session; null without one.
+        /// </summary>
+        private byte? Write(PhysicalAddress mac, IPAddress ip, uint gomUid, byte[] value)
+        {
+            var answer = IbtpCommunication.Request(mac, ip, IbtpCommands.GomWrite, gomUid, ArgeeData.WithSession(_sessionId, value));
+            return answer != null && answer.Data.Length > 0 ? answer.Data[0] : (byte?)null;
+        }
+
+        private void RaiseFound(PhysicalAddress mac, IPAddress ip, Action<ArgeeDevice> setValue)
+        {
+            var device = new ArgeeDevice { MacAddress = mac, IpAddress = ip, NetworkAdapterIp = IbtpCommunication.NetworkAdapterIp };
+            setValue(device);
+            FoundNewArgeeDeviceEventHandler?.Invoke(this, new ArgeeDeviceEventArgs(device));
         }
     }
 
