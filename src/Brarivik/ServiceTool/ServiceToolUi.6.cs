@@ -587,7 +587,6 @@ namespace Brarivik.ServiceTool
 
         public void ResizeListViewColumns()
         {
-            _listView.BeginUpdate();
             for (var i = 0; i <= _listView.Columns.Count - 1; i++)
             {
                 // Outside expert mode, the ARGEE and BEEP columns are not auto-sized. Every other
@@ -641,7 +640,6 @@ namespace Brarivik.ServiceTool
 
             }
 
-            _listView.EndUpdate();
         }
 
         // Private methods
