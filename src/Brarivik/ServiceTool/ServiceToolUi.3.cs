@@ -569,7 +569,7 @@ namespace Brarivik.ServiceTool
 								subNetMask = IPAddress.Parse("255.255.255.0");
 							}
 							int? mode = this._ipatDeviceManager.GetMode(current);
-							bool flag6 = mode.HasValue && mode.Value <= 254;
+							bool flag6 = mode.HasValue && mode.Value >= 1 && mode.Value <= 254;
 							if (flag6)
 							{
 								ipAddress3 = IPAddress.Parse("192.168.1." + ipAddress.GetAddressBytes()[3]);

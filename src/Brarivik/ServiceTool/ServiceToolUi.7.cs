@@ -102,7 +102,7 @@ namespace Brarivik.ServiceTool
             bool isDcpDevice = _ipatDeviceManager.GetIsDcpDevice(macAddress);
             IPAddress resetIpAddress = IPAddress.Parse(isDcpDevice ? "0.0.0.0" : "192.168.1.254");
             int? mode = _ipatDeviceManager.GetMode(macAddress);
-            if (mode.HasValue && mode.Value <= 254)
+            if (mode.HasValue && mode.Value >= 1 && mode.Value <= 254)
             {
                 resetIpAddress = IPAddress.Parse("192.168.1." + ipAddress.GetAddressBytes()[3]);
             }
