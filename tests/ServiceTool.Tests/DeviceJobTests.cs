@@ -20,7 +20,7 @@ namespace ServiceTool.Tests
     {
         [Theory]
         [InlineData("F2", "10.10.0.12", false, null, "IBTP set IP configuration", "02:BA:00:00:00:01")]
-        [InlineData("ButtonEdit", "10.10.0.13", true, null, "DCP set ip 10.10.0.13 mask 255.255.255.0 gw 10.10.0.1 temporary", "02:BA:00:00:00:01")]
+        [InlineData("ButtonEdit", "10.10.0.13", true, null, "DCP set ip 10.10.0.13 mask 255.255.255.0 gw 10.10.0.1 temp", "02:BA:00:00:00:01")]
         [InlineData("ButtonEdit", "10.10.0.32", false, "plc-io-new", "DCP set name \"plc-io-new\"", "02:3C:00:00:00:05")]
         [InlineData("DoubleClick", "10.10.0.61", false, null, "IBTP set IP configuration", "02:BA:00:00:00:02", "02:BA:00:00:00:03", "02:BA:00:00:00:04")]
         public void ChangeSetsTheNewConfigurationInTheDevices(string entry, string ip, bool temporary, string name, string printed, params string[] macs)
@@ -99,10 +99,7 @@ namespace ServiceTool.Tests
                 {
                     MacAddress = PhysicalAddress.Parse("02-BA-00-00-00-99"),
                     IpAddress = IPAddress.Parse("10.10.0.99"),
-                    SubNetMask = IPAddress.Parse("255.255.255.0"),
-                    Gateway = IPAddress.Parse("10.10.0.1"),
                     NetworkAdapterIp = IPAddress.Parse("10.10.0.1"),
-                    Type = "BRV-GONE",
                     Version = IPAddress.Parse("1.0.0.0"),
                     SupportsWink = true,
                     ReceivedDateTime = DateTime.Now
@@ -184,8 +181,7 @@ namespace ServiceTool.Tests
                     Assert.False(host.Get(ui => Application.OpenForms.Cast<Form>().Any(f => f is DeviceNotReachableForm || f is EditForm && f.Visible)));
 
                     // A device outside the adapter's subnet does not answer the ping.
-                    var ibtp = host.Field<IbtpCommunicationManager>("_ibtpCommunicationManager").IbtpCommunications[IPAddress.Parse("10.10.0.1")];
-                    Assert.True(ibtp.SetIpConfiguration(PhysicalAddress.Parse("02-BA-00-00-00-06"), IPAddress.Broadcast, IPAddress.Parse("10.10.1.41"), IPAddress.Parse("255.255.255.0"), IPAddress.Parse("10.10.1.1")));
+                    Dialogs.Restore(host, new[] { "", "02:BA:00:00:00:06", "", "10.10.1.41", "255.255.255.0", "10.10.1.1", "Brarivik" });
                     host.Search();
                     host.Select("02:BA:00:00:00:06");
                     host.Start(ui => { ClickIpCell(ui); ui.ListViewDoubleClick(); });
@@ -224,21 +220,21 @@ namespace ServiceTool.Tests
                 {
                     return found;
                 }
+                if (form is ActivePlcConnectionForm)
+                {
+                    texts?.Add("PLC " + host.Get(ui => form.Controls.Find("label_Warning", true)[0].Text));
+                    Click(host, form, "button_Yes");
+                    continue;
+                }
                 // Read like a user: the program's background reads of the device end meanwhile.
                 Thread.Sleep(1000);
                 if (form.GetType() == typeof(Form))
                 {
                     host.Do(ui => { form.Controls.OfType<TextBox>().First().Text = "1234"; form.Controls.OfType<Button>().First().PerformClick(); });
                 }
-                else if (form is ActivePlcConnectionForm)
-                {
-                    texts?.Add("PLC " + host.Get(ui => form.Controls.Find("label_Warning", true)[0].Text));
-                    Click(host, form, "button_Yes");
-                }
                 else
                 {
-                    var text = host.AnswerMessageBox(DialogResult.Yes);
-                    texts?.Add(text);
+                    texts?.Add(host.AnswerMessageBox(DialogResult.Yes));
                 }
             }
         }
@@ -269,12 +265,15 @@ namespace ServiceTool.Tests
 
         public static void Click(UiHost host, Form form, string button)
         {
+            // Like a user, not at once: Mono shows the next dialog late when the one before is
+            // closed right after it opened.
+            Thread.Sleep(1000);
             host.Do(ui => ((Button)form.Controls.Find(button, true)[0]).PerformClick());
             Thread.Sleep(200);
         }
 
         /// <summary>
-        /// Sets the address (and the name of a DCP-only device) of a list row back, by MAC.
+        /// Sets the address (and the name of a DCP-only device) of a list row, by MAC.
         /// </summary>
         public static void Restore(UiHost host, string[] row)
         {

@@ -524,6 +524,7 @@ namespace Brarivik.ServiceTool {
             }
             if (!CheckIfSetOfIPsFitsInRange(out List<string> checkIfSetOfIpsFitsInRangeErrorMessages)) {
                 checkIpRangeErrorMessages.AddRange(checkIfSetOfIpsFitsInRangeErrorMessages);
+                checkIpRange = false;
             }
             return checkIpRange;
         }
