@@ -32,8 +32,8 @@ namespace Brarivik.ServiceTool
         {
             Text = _ipathelpers.GetTranslation("Active connection to a PLC");
             checkBox_BufferDecision.Text = _ipathelpers.GetTranslation("Remember my decision");
-            button_Yes.Text = _ipathelpers.GetTranslation("Yes");
-            button_No.Text = _ipathelpers.GetTranslation("No");
+            button_Yes.Text = _ipathelpers.GetTranslation("Proceed");
+            button_No.Text = _ipathelpers.GetTranslation("Cancel");
         }
 
         public void SetWarningMessage(string warningMessage)
