@@ -261,9 +261,13 @@ namespace Brarivik.Argee
             return Login(mac, ip, sourceIp, "", 1) != null;
         }
 
+        /// <summary>
+        /// Sets the write protection; when the device took it, reads the lock state again, which
+        /// raises the found-device event with it.
+        /// </summary>
         public bool SetLockState(PhysicalAddress mac, IPAddress ip, bool newLockState)
         {
-            return Write(mac, ip, GomObjects.ArgeeSetLock, new[] { (byte)(newLockState ? 1 : 0) }) == IbtpStatus.Ok;
+            return Write(mac, ip, GomObjects.ArgeeSetLock, new[] { (byte)(newLockState ? 1 : 0) }) == IbtpStatus.Ok && TryIsLocked(mac, ip, out _);
         }
 
         /// <summary>
