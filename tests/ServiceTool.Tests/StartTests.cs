@@ -1,33 +1,89 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Brarivik.ServiceTool.Properties;
 using Xunit;
-using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ServiceTool.Tests
 {
+    /// <summary>
+    /// J1 start and J13 startup options.
+    /// </summary>
     public class StartTests
     {
-        private readonly ITestOutputHelper _output;
-
-        public StartTests(ITestOutputHelper output)
+        private static string[] Headers(UiHost host)
         {
-            _output = output;
+            return host.Get(ui => ui._listView.Columns.Cast<ColumnHeader>().Select(c => c.Text).ToArray());
         }
 
         [Fact]
-        public void StartOpensTheWindowWithItsColumnsAndStatus()
+        public void StartOpensTheWindowWithItsColumnsStatusAndLog()
         {
             UiHost.ResetSettings();
             using (var host = new UiHost())
             {
-                host.Search();
-                var widths = host.Get(ui => string.Join(",", ui._listView.Columns.Cast<ColumnHeader>().Select(c => c.Text + ":" + c.Width)));
-                _output.WriteLine(widths);
-                _output.WriteLine(host.Get(ui => { ui._listView.AutoResizeColumn(1, ColumnHeaderAutoResizeStyle.ColumnContent); var a = ui._listView.Columns[1].Width; ui._listView.Columns[1].Width = 100; ui._listView.AutoResizeColumn(1, ColumnHeaderAutoResizeStyle.ColumnContent); return a + " " + ui._listView.Columns[1].Width + " created=" + ui._listView.IsHandleCreated + " items=" + ui._listView.Items.Count + " view=" + ui._listView.View + " sub=" + string.Join("|", ui._listView.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text == null ? "NULL" : x.Text)); }));
-                Assert.Equal("Found 7 Devices.", host.Get(ui => ui.ToolStripStatusLabel_Status.Text));
+                Assert.StartsWith("ObriTo, Vers. ", host.Get(ui => ui.Text));
+                Assert.Equal(new[] { "No", "MAC address", "Name", "IP address", "Netmask", "Gateway", "Mode", "Device", "Version", "Adapter", "ARGEE", "Program version", "Kernel version", "BEEP", "Brarivik, DCP" }, Headers(host));
+                Assert.Equal("Press \"Search\"... button to detect devices.", host.Get(ui => ui.ToolStripStatusLabel_Status.Text));
+                Assert.Empty(host.Rows());
+                var log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceTool.log");
+                Assert.Contains("log4net configuration file set to log4netConfig.xml", File.ReadAllText(log));
+            }
+        }
+
+        [Fact]
+        public void StartAppliesTheSavedLanguageExpertViewAndHiddenColumns()
+        {
+            UiHost.ResetSettings();
+            Settings.Default.LanguageId = 7;
+            Settings.Default.HiddenColumns = "2";
+            Settings.Default.Save();
+            using (var host = new UiHost())
+            {
+                Assert.Equal("MAC-Adresse", Headers(host)[1]);
+                Assert.Equal(0, host.Get(ui => ui._listView.Columns[2].Width));
+                Assert.True(host.Item("Button_DHCP").Available);
+            }
+            Settings.Default.ExpertMode = false;
+            Settings.Default.Save();
+            using (var host = new UiHost())
+            {
+                Assert.Equal(0, host.Get(ui => ui._listView.Columns[10].Width));
+                Assert.False(host.Item("Button_DHCP").Available);
+            }
+        }
+
+        [Fact]
+        public void AutoSearchAtStartupSearchesByItself()
+        {
+            UiHost.ResetSettings();
+            Settings.Default.AutoScanAfterStartup = true;
+            Settings.Default.Save();
+            using (var host = new UiHost())
+            {
+                UiHost.WaitUntil(() => host.Rows().Count == 7 && !host.Field<bool>("_isScanning"), 20000, "the automatic search");
+            }
+        }
+
+        [Fact]
+        public void StartupOptionsChangeAndKeepTheirSetting()
+        {
+            UiHost.ResetSettings();
+            using (var host = new UiHost())
+            {
+                host.ClickAndWait("toolStripMenuItem_AutoScan");
+                host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
+                Settings.Default.Reload();
+                Assert.True(Settings.Default.AutoScanAfterStartup);
+                Assert.Equal(1, Settings.Default.CheckWinPcap);
+                host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
+                host.ClickAndWait("toolStripMenuItem_AutoScan");
+                Settings.Default.Reload();
+                Assert.False(Settings.Default.AutoScanAfterStartup);
+                Assert.Equal(0, Settings.Default.CheckWinPcap);
             }
         }
     }

@@ -86,6 +86,15 @@ namespace ServiceTool.Tests
             Start(ui => item.PerformClick());
         }
 
+        /// <summary>
+        /// Clicks an item whose action opens no dialog, and waits until it is done.
+        /// </summary>
+        public void ClickAndWait(string itemName)
+        {
+            var item = Item(itemName);
+            Do(ui => item.PerformClick());
+        }
+
         private static IEnumerable<ToolStripItem> AllItems(ToolStripItemCollection items)
         {
             foreach (ToolStripItem item in items)
