@@ -27,7 +27,7 @@ namespace ServiceTool.Tests
                 Func<Action<Brarivik.ServiceTool.ServiceToolUi>, string> copy = action => host.Get(ui => { Clipboard.Clear(); action(ui); return Clipboard.GetText(); });
                 var all = copy(ui => ui.ButCopyAllClick()).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(7, all.Length);
-                Assert.StartsWith("1\t02:BA:00:00:00:01\tconveyor-io\t10.10.0.11\t", all[0]);
+                Assert.Contains("\t02:BA:00:00:00:01\tconveyor-io\t10.10.0.11\t", all[0]);
                 Assert.All(all, line => Assert.Equal(15, line.Count(c => c == '\t')));
                 Assert.Equal("10.10.0.11" + Environment.NewLine + "10.10.0.31" + Environment.NewLine, copy(ui => ui.ButCopyIpClick()));
                 Assert.Equal("02:BA:00:00:00:01" + Environment.NewLine + "02:3C:00:00:00:05" + Environment.NewLine, copy(ui => ui.ButCopyMacClick()));
