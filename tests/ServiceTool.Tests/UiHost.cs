@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Brarivik.ServiceTool;
 using Brarivik.ServiceTool.Properties;
+using Xunit;
 
 namespace ServiceTool.Tests
 {
@@ -44,6 +45,8 @@ namespace ServiceTool.Tests
         /// </summary>
         public static void ResetSettings()
         {
+            // Mono resets only the values it has loaded, so one is read first.
+            Assert.True(Settings.Default.LanguageId > 0);
             Settings.Default.Reset();
         }
 
