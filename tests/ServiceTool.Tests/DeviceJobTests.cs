@@ -30,7 +30,7 @@ namespace ServiceTool.Tests
             {
                 host.Search();
                 var before = macs.Select(host.Row).ToList();
-                var mark = Dialogs.Mark();
+                var mark = FeatureDialogs.StandInMark();
                 try
                 {
                     host.Select(macs);
@@ -63,7 +63,7 @@ namespace ServiceTool.Tests
                     var first = IPAddress.Parse(ip).GetAddressBytes()[3];
                     Assert.Equal(macs.Select((m, i) => "10.10.0." + (first + i)).ToArray(), ips);
                     Assert.Equal(name ?? before[0][2], host.Row(macs[0])[2]);
-                    Assert.Equal(macs.Length, UiHost.StandInLines().Skip(mark).Count(l => l.Contains(printed)));
+                    Assert.Equal(macs.Length, FeatureDialogs.StandInSince(mark, printed).Length);
                 }
                 finally
                 {
@@ -83,8 +83,8 @@ namespace ServiceTool.Tests
             {
                 host.Search();
                 host.Select("02:BA:00:00:00:01");
-                var mark = Dialogs.Mark();
-                Func<int> winks = () => UiHost.StandInLines().Skip(mark).Count(l => l.Contains("02:BA:00:00:00:01 10.10.0.11 IBTP wink"));
+                var mark = FeatureDialogs.StandInMark();
+                Func<int> winks = () => FeatureDialogs.StandInSince(mark, "02:BA:00:00:00:01 10.10.0.11 IBTP wink").Length;
                 host.Click("ButtonWink");
                 Thread.Sleep(7000);
                 Assert.True(winks() >= 3, "winks: " + winks());
@@ -127,7 +127,7 @@ namespace ServiceTool.Tests
             {
                 host.Search();
                 var before = host.Row(mac);
-                var mark = Dialogs.Mark();
+                var mark = FeatureDialogs.StandInMark();
                 try
                 {
                     if (hidden)
@@ -253,14 +253,6 @@ namespace ServiceTool.Tests
             {
             }
             return texts;
-        }
-
-        /// <summary>
-        /// The number of lines the stand-in printed so far (the last line is still open).
-        /// </summary>
-        public static int Mark()
-        {
-            return UiHost.StandInLines().Length - 1;
         }
 
         public static void Click(UiHost host, Form form, string button)

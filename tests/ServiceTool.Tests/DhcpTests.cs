@@ -23,7 +23,7 @@ namespace ServiceTool.Tests
             UiHost.ResetSettings();
             using (var host = new UiHost())
             {
-                var mark = Dialogs.Mark();
+                var mark = FeatureDialogs.StandInMark();
                 try
                 {
                     host.Key(Keys.F6);
