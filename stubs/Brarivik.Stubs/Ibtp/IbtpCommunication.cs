@@ -288,9 +288,10 @@ namespace Brarivik.Protocols.Ibtp
                 {
                     var device = IbtpDescription.Decode(new PhysicalAddress(frame.Mac), frame.Data, 0);
                     device.ReceivedDateTime = receivedDateTime;
-                    // Raised off this thread: a handler that waits for the UI thread must not hold
-                    // up the answers that the UI thread itself may be waiting for.
-                    ThreadPool.QueueUserWorkItem(_ => RaiseFoundDevice(device));
+                    // Raised on a thread of its own: a handler that waits for the UI thread must not
+                    // hold up the answers that the UI thread itself may be waiting for, as it would
+                    // on this thread or on a thread pool whose threads all wait that way.
+                    new Thread(() => RaiseFoundDevice(device)) { IsBackground = true }.Start();
                     continue;
                 }
                 lock (_pendingRequests)
