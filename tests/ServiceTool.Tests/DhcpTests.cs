@@ -79,6 +79,8 @@ namespace ServiceTool.Tests
         {
             var path = Path.Combine(Path.GetTempPath(), "he-dhcp-list.csv");
             File.WriteAllText(path, "MAC;IP;Mask;Gateway\n" + row + "\n");
+            // Mono's file dialog opens in the folder it used last, which may be gone by now.
+            host.Field<OpenFileDialog>("openFileDialog_DhcpServerListImport").InitialDirectory = Path.GetTempPath();
             host.Click("toolStripMenuItem_DhcpServerListImport");
             var dialog = host.WaitForForm(f => f.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm");
             host.Do(ui => All(dialog).First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path);
