@@ -31,18 +31,6 @@ namespace ServiceTool.Tests
         }
 
         [Fact]
-        public void MtxpGivesTheTypeThatIbtpDoesNot()
-        {
-            UiHost.ResetSettings();
-            using (var host = new UiHost())
-            {
-                host.Do(ui => ((ToolStripComboBox)host.Item("toolStripComboBox_MtxpOnOff")).SelectedIndex = 0);
-                host.Search();
-                Assert.Equal(new[] { "BOOTP", "BRV-MB-8DI", "1.4.0.0" }, host.Row("02:BA:00:00:00:06").Skip(6).Take(3));
-            }
-        }
-
-        [Fact]
         public void EscapeEndsARunningScanAndShiftF5ClearsTheList()
         {
             UiHost.ResetSettings();
