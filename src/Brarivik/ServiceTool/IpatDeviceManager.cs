@@ -182,7 +182,11 @@ namespace Brarivik.ServiceTool
                         log.Info(logMessage);
                     }
 
-                    _devices.Add(ipatDevice);
+                    // Devices are reported from several threads at once; unguarded adds lose records.
+                    lock (_lockForFindAll)
+                    {
+                        _devices.Add(ipatDevice);
+                    }
                 }
                 catch (Exception ex)
                 {
