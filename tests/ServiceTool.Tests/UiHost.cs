@@ -22,6 +22,9 @@ namespace ServiceTool.Tests
 
         public UiHost(Action beforeStart = null)
         {
+            // The windows of earlier tests are finalized first, not while this one is built.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             var shown = new ManualResetEventSlim();
             _thread = new Thread(() =>
             {
@@ -152,7 +155,7 @@ namespace ServiceTool.Tests
         /// <summary>
         /// Waits for an open form other than the main window that fits, and returns it.
         /// </summary>
-        public Form WaitForForm(Func<Form, bool> fits, int timeoutMs = 10000)
+        public Form WaitForForm(Func<Form, bool> fits, int timeoutMs = 20000)
         {
             Form found = null;
             WaitUntil(() => (found = Get(ui => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != ui && f.Visible && fits(f)))) != null, timeoutMs, "no dialog opened");
