@@ -146,8 +146,7 @@ namespace ServiceTool.Tests
         /// </summary>
         public void Search()
         {
-            Key(Keys.F5);
-            Thread.Sleep(500);
+            Do(ui => ui.IpAddressToolUiKeyDown(new KeyEventArgs(Keys.F5)));
             WaitUntil(() => !Field<bool>("_isScanning"), 30000, "the scan did not end");
             Thread.Sleep(300);
         }

@@ -24,7 +24,14 @@ namespace ServiceTool.Tests
                 host.Search();
                 host.Do(ui => ui.LvColumnClick(new ColumnClickEventArgs(3)));
                 host.Select("02:BA:00:00:00:01", "02:3C:00:00:00:05");
-                Func<Action<Brarivik.ServiceTool.ServiceToolUi>, string> copy = action => host.Get(ui => { Clipboard.Clear(); action(ui); return Clipboard.GetText(); });
+                Func<Action<Brarivik.ServiceTool.ServiceToolUi>, string> copy = action =>
+                {
+                    host.Do(ui => { Clipboard.Clear(); action(ui); });
+                    // The X clipboard may answer a moment later.
+                    var text = "";
+                    UiHost.WaitUntil(() => (text = host.Get(ui => Clipboard.GetText())) != "", 3000, "text on the clipboard");
+                    return text;
+                };
                 var all = copy(ui => ui.ButCopyAllClick()).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(7, all.Length);
                 Assert.Contains("\t02:BA:00:00:00:01\tconveyor-io\t10.10.0.11\t", all[0]);
