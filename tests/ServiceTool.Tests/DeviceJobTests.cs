@@ -57,7 +57,9 @@ namespace ServiceTool.Tests
                     });
                     Assert.True(host.Get(ui => edit.Button_Write.Enabled));
                     host.Do(ui => edit.Button_Write.PerformClick());
-                    UiHost.WaitUntil(() => !host.Get(ui => edit.Visible), 10000, "the change did not end");
+                    // The search waits until the change has reached every device, as a user would.
+                    UiHost.WaitUntil(() => FeatureDialogs.StandInSince(mark, printed).Length == macs.Length, 10000, "the change did not reach the devices");
+                    Thread.Sleep(500);
                     host.Search();
                     var ips = macs.Select(m => host.Row(m)[3]).OrderBy(a => a).ToArray();
                     var first = IPAddress.Parse(ip).GetAddressBytes()[3];
