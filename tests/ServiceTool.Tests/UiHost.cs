@@ -39,6 +39,8 @@ namespace ServiceTool.Tests
             {
                 throw new TimeoutException("The main window did not open.");
             }
+            // DCP is set up by a task of the start; a user searches once the window is ready.
+            WaitUntil(() => Field<bool>("_dcpAvailable"), 10000, "DCP was not set up");
         }
 
         public ServiceToolUi Ui { get; private set; }
