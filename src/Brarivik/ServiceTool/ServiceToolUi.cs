@@ -741,15 +741,16 @@ namespace Brarivik.ServiceTool
             // WinPcap initialization and the auto scan run on a background task so the form keeps
             // starting up. The task polls every 100 ms until the main form reports it is
             // initialized. Without that wait, the auto scan could add devices to a view that does
-            // not exist yet.
+            // not exist yet, and the WinPcap status would be written from this thread into controls
+            // the UI thread is still building.
             Task.Factory.StartNew(() =>
                 {
-                    // Initialize WinPcap for DCP communication.
-                    InitializeWinPcap();
-
                     // Wait until the main form is initialized.
                     while (!_mainFormInitialized)
                         Task.Delay(100).Wait();
+
+                    // Initialize WinPcap for DCP communication.
+                    InitializeWinPcap();
 
                     // Scan for devices after automatic start-up.
                     StartAutoScan();
