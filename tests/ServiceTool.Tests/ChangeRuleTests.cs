@@ -155,7 +155,8 @@ namespace ServiceTool.Tests
         {
             var edit = Dialogs.Answer<EditForm>(host);
             host.Do(ui => edit.Button_Cancel.PerformClick());
-            UiHost.WaitUntil(() => !host.Get(ui => edit.Visible), 5000, "the dialog did not close");
+            // Modal turns false only when ShowDialog has returned, not when the dialog is hidden.
+            UiHost.WaitUntil(() => !host.Get(ui => edit.Modal), 5000, "the dialog did not close");
         }
     }
 }
