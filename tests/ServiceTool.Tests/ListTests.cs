@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using Brarivik.Protocols.Ibtp;
-using Brarivik.ServiceTool.Properties;
 using Xunit;
 
 namespace ServiceTool.Tests
@@ -38,32 +37,35 @@ namespace ServiceTool.Tests
         [Fact]
         public void ColumnsMenuHidesAColumnAndTheChoiceSurvivesARestart()
         {
-            UiHost.ResetSettings();
-            using (var host = new UiHost())
-            {
-                host.Do(ui => ((ToolStripDropDownButton)host.Item("toolStripMenuItem_Columns")).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Name").PerformClick());
-                Assert.Equal(0, host.Get(ui => ui._listView.Columns[2].Width));
-            }
-            using (var host = new UiHost())
-            {
-                Assert.Equal(0, host.Get(ui => ui._listView.Columns[2].Width));
-                Assert.False(host.Get(ui => ((ToolStripMenuItem)((ToolStripDropDownButton)host.Item("toolStripMenuItem_Columns")).DropDownItems[2]).Checked));
-            }
+            ProgramRun.Starts(
+                host =>
+                {
+                    host.Do(ui => ((ToolStripDropDownButton)host.Item("toolStripMenuItem_Columns")).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Name").PerformClick());
+                    Assert.Equal(0, host.Get(ui => ui._listView.Columns[2].Width));
+                },
+                host =>
+                {
+                    Assert.Equal(0, host.Get(ui => ui._listView.Columns[2].Width));
+                    Assert.False(host.Get(ui => ((ToolStripMenuItem)((ToolStripDropDownButton)host.Item("toolStripMenuItem_Columns")).DropDownItems[2]).Checked));
+                });
         }
 
         [Fact]
-        public void ExpertViewOffHidesTheExpertColumnsAndButtons()
+        public void ExpertViewOffHidesTheExpertColumnsAndButtonsAndSurvivesARestart()
         {
-            UiHost.ResetSettings();
-            using (var host = new UiHost())
-            {
-                host.ClickAndWait("toolStripButton_ViewMode");
-                Assert.Equal("Expert view OFF", host.Item("toolStripButton_ViewMode").Text);
-                Assert.Equal(new[] { 0, 0, 0, 0 }, host.Get(ui => new[] { 10, 11, 12, 13 }.Select(i => ui._listView.Columns[i].Width).ToArray()));
-                Assert.DoesNotContain(new[] { "Button_DHCP", "toolStripButton_PortConfiguration", "toolStripDropDownButton_Argee", "toolStripDropDownButton_Beep", "toolStripMenuItem_Columns" }, name => host.Item(name).Available);
-                Settings.Default.Reload();
-                Assert.False(Settings.Default.ExpertMode);
-            }
+            ProgramRun.Starts(
+                host =>
+                {
+                    host.ClickAndWait("toolStripButton_ViewMode");
+                    Assert.Equal("Expert view OFF", host.Item("toolStripButton_ViewMode").Text);
+                    Assert.Equal(new[] { 0, 0, 0, 0 }, host.Get(ui => new[] { 10, 11, 12, 13 }.Select(i => ui._listView.Columns[i].Width).ToArray()));
+                    Assert.DoesNotContain(new[] { "Button_DHCP", "toolStripButton_PortConfiguration", "toolStripDropDownButton_Argee", "toolStripDropDownButton_Beep", "toolStripMenuItem_Columns" }, name => host.Item(name).Available);
+                },
+                host =>
+                {
+                    Assert.Equal("Expert view OFF", host.Item("toolStripButton_ViewMode").Text);
+                    Assert.False(host.Item("Button_DHCP").Available);
+                });
         }
 
         [Fact]

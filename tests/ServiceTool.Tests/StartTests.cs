@@ -69,22 +69,26 @@ namespace ServiceTool.Tests
         }
 
         [Fact]
-        public void StartupOptionsChangeAndKeepTheirSetting()
+        public void StartupOptionsChangeAndKeepTheirSettingOverARestart()
         {
-            UiHost.ResetSettings();
-            using (var host = new UiHost())
-            {
-                host.ClickAndWait("toolStripMenuItem_AutoScan");
-                host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
-                Settings.Default.Reload();
-                Assert.True(Settings.Default.AutoScanAfterStartup);
-                Assert.Equal(1, Settings.Default.CheckWinPcap);
-                host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
-                host.ClickAndWait("toolStripMenuItem_AutoScan");
-                Settings.Default.Reload();
-                Assert.False(Settings.Default.AutoScanAfterStartup);
-                Assert.Equal(0, Settings.Default.CheckWinPcap);
-            }
+            ProgramRun.Starts(
+                host =>
+                {
+                    host.ClickAndWait("toolStripMenuItem_AutoScan");
+                    host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
+                },
+                host =>
+                {
+                    Assert.True(host.Field<bool>("_autoScanAfterStartup"));
+                    Assert.True(((ToolStripMenuItem)host.Item("checkWinPcapOnStartToolStripMenuItem")).Checked);
+                    host.ClickAndWait("checkWinPcapOnStartToolStripMenuItem");
+                    host.ClickAndWait("toolStripMenuItem_AutoScan");
+                },
+                host =>
+                {
+                    Assert.False(host.Field<bool>("_autoScanAfterStartup"));
+                    Assert.False(((ToolStripMenuItem)host.Item("checkWinPcapOnStartToolStripMenuItem")).Checked);
+                });
         }
     }
 }

@@ -43,7 +43,22 @@ namespace ServiceTool.Tests
             WaitUntil(() => Field<bool>("_dcpAvailable"), 10000, "DCP was not set up");
         }
 
+        private UiHost()
+        {
+        }
+
         public ServiceToolUi Ui { get; private set; }
+
+        /// <summary>
+        /// The window that the program's own Main opened in this AppDomain (see ProgramRun).
+        /// </summary>
+        public static UiHost OfProgram()
+        {
+            var host = new UiHost();
+            WaitUntil(() => (host.Ui = Application.OpenForms.OfType<ServiceToolUi>().FirstOrDefault(f => f.Visible)) != null, 20000, "the program's window");
+            WaitUntil(() => host.Field<bool>("_dcpAvailable"), 10000, "DCP was not set up");
+            return host;
+        }
 
         /// <summary>
         /// The settings as a fresh installation has them.
@@ -203,7 +218,12 @@ namespace ServiceTool.Tests
 
         public void Dispose()
         {
-            if (_thread.IsAlive)
+            if (_thread == null && !Ui.IsDisposed)
+            {
+                Start(ui => ui.Close());
+                WaitUntil(() => Ui.IsDisposed, 20000, "the program to close");
+            }
+            else if (_thread != null && _thread.IsAlive)
             {
                 Start(ui => ui.Close());
                 _thread.Join(20000);

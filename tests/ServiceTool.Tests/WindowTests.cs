@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Brarivik.Protocols.Dhcp.Server;
 using Brarivik.Protocols.Ibtp;
-using Brarivik.ServiceTool.Properties;
 using Xunit;
 
 namespace ServiceTool.Tests
@@ -46,47 +45,47 @@ namespace ServiceTool.Tests
         [Fact]
         public void GermanAndEnglishChangeTheTextsAndTheChoiceSurvivesARestart()
         {
-            UiHost.ResetSettings();
-            using (var host = new UiHost())
-            {
-                host.Search();
-                host.ClickAndWait("ButtonGerman");
-                Assert.Equal(new[] { "Suchen... (F5)", "Schließen", "Spalten" }, new[] { "ButtonSearch", "ButtonExit", "toolStripMenuItem_Columns" }.Select(n => host.Item(n).Text));
-                Assert.Equal("MAC-Adresse", host.Get(ui => ui._listView.Columns[1].Text));
-                Assert.Equal("Gefunden: 7 Geräte.", host.Get(ui => ui.ToolStripStatusLabel_Status.Text));
-                Assert.Equal("läuft: Conveyor, schreibgeschützt", host.Row("02:BA:00:00:00:01")[10]);
-            }
-            using (var host = new UiHost())
-            {
-                Assert.Equal("MAC-Adresse", host.Get(ui => ui._listView.Columns[1].Text));
-                host.Search();
-                host.ClickAndWait("ButtonEnglish");
-                Assert.Equal("Search... (F5)", host.Item("ButtonSearch").Text);
-                Assert.Equal("MAC address", host.Get(ui => ui._listView.Columns[1].Text));
-                Assert.Equal("running: Conveyor, locked", host.Row("02:BA:00:00:00:01")[10]);
-            }
-            Settings.Default.Reload();
-            Assert.Equal(9, Settings.Default.LanguageId);
+            ProgramRun.Starts(
+                host =>
+                {
+                    host.Search();
+                    host.ClickAndWait("ButtonGerman");
+                    Assert.Equal(new[] { "Suchen... (F5)", "Schließen", "Spalten" }, new[] { "ButtonSearch", "ButtonExit", "toolStripMenuItem_Columns" }.Select(n => host.Item(n).Text));
+                    Assert.Equal("MAC-Adresse", host.Get(ui => ui._listView.Columns[1].Text));
+                    Assert.Equal("Gefunden: 7 Geräte.", host.Get(ui => ui.ToolStripStatusLabel_Status.Text));
+                    Assert.Equal("läuft: Conveyor, schreibgeschützt", host.Row("02:BA:00:00:00:01")[10]);
+                },
+                host =>
+                {
+                    Assert.Equal("MAC-Adresse", host.Get(ui => ui._listView.Columns[1].Text));
+                    host.Search();
+                    host.ClickAndWait("ButtonEnglish");
+                    Assert.Equal("Search... (F5)", host.Item("ButtonSearch").Text);
+                    Assert.Equal("MAC address", host.Get(ui => ui._listView.Columns[1].Text));
+                    Assert.Equal("running: Conveyor, locked", host.Row("02:BA:00:00:00:01")[10]);
+                },
+                host => Assert.Equal("MAC address", host.Get(ui => ui._listView.Columns[1].Text)));
         }
 
         [Fact]
         public void CloseStopsTheSchedulersAndTheDhcpServerAndSavesTheSettings()
         {
-            UiHost.ResetSettings();
-            var host = new UiHost();
-            var dhcpServer = host.Field<DhcpServer>("_dhcpServer");
-            Assert.True(dhcpServer.Start("10.10.0.1", 60));
-            host.Do(ui => ui.LogTimeCriticalParts = true);
-            host.Search();
-            var scheduler = host.Field<IbtpScanScheduler>("_ibtpScanScheduler");
-            host.Click("ButtonExit");
-            host.Dispose();
-            Assert.True(host.Ui.IsDisposed);
-            Assert.False(dhcpServer.IsDhcpServerRunning);
-            var jobs = scheduler.GetType().GetField("_jobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scheduler);
-            Assert.Null(jobs.GetType().GetField("_thread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(jobs));
-            Settings.Default.Reload();
-            Assert.True(Settings.Default.LogTimeCriticalParts);
+            ProgramRun.Starts(
+                host =>
+                {
+                    var dhcpServer = host.Field<DhcpServer>("_dhcpServer");
+                    Assert.True(dhcpServer.Start("10.10.0.1", 60));
+                    host.Do(ui => ui.LogTimeCriticalParts = true);
+                    host.Search();
+                    var scheduler = host.Field<IbtpScanScheduler>("_ibtpScanScheduler");
+                    host.Click("ButtonExit");
+                    host.Dispose();
+                    Assert.True(host.Ui.IsDisposed);
+                    Assert.False(dhcpServer.IsDhcpServerRunning);
+                    var jobs = scheduler.GetType().GetField("_jobs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scheduler);
+                    Assert.Null(jobs.GetType().GetField("_thread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(jobs));
+                },
+                host => Assert.True(host.Get(ui => ui.LogTimeCriticalParts)));
         }
     }
 }
