@@ -34,6 +34,9 @@ namespace ServiceTool.Tests
                     host.Select(Macs(c[0]));
                     host.Key(Keys.F2);
                     var edit = Dialogs.Answer<EditForm>(host);
+                    Func<string> status = () => host.Get(ui => edit.Controls.Find("label_StatusMessage", true)[0].Text);
+                    // The form is reused; each opening starts without a message, whatever the last one showed.
+                    Assert.Equal("", status());
                     host.Do(ui =>
                     {
                         edit.TextBox_Ip.Text = c[1];
@@ -41,7 +44,7 @@ namespace ServiceTool.Tests
                         edit.TextBox_Gateway.Text = "10.10.0.1";
                         edit.TextBox_NewName.Text = c[3] ?? edit.TextBox_NewName.Text;
                     });
-                    Assert.Contains(c[4], host.Get(ui => edit.Controls.Find("label_StatusMessage", true)[0].Text));
+                    Assert.Contains(c[4], status());
                     Assert.False(host.Get(ui => edit.Button_Write.Enabled), c[4]);
                     CancelEditForm(host);
                 }

@@ -19,11 +19,12 @@ namespace ServiceTool.Tests
     public class DeviceJobTests
     {
         [Theory]
-        [InlineData("F2", "10.10.0.12", false, null, "IBTP set IP configuration", "02:BA:00:00:00:01")]
-        [InlineData("ButtonEdit", "10.10.0.13", true, null, "DCP set ip 10.10.0.13 mask 255.255.255.0 gw 10.10.0.1 temp", "02:BA:00:00:00:01")]
-        [InlineData("ButtonEdit", "10.10.0.32", false, "plc-io-new", "DCP set name \"plc-io-new\"", "02:3C:00:00:00:05")]
-        [InlineData("DoubleClick", "10.10.0.61", false, null, "IBTP set IP configuration", "02:BA:00:00:00:02", "02:BA:00:00:00:03", "02:BA:00:00:00:04")]
-        public void ChangeSetsTheNewConfigurationInTheDevices(string entry, string ip, bool temporary, string name, string printed, params string[] macs)
+        [InlineData("F2", "10.10.0.12", null, false, null, "IBTP set IP configuration", "02:BA:00:00:00:01")]
+        [InlineData("ButtonEdit", "10.10.0.13", null, true, null, "DCP set ip 10.10.0.13 mask 255.255.255.0 gw 10.10.0.1 temp", "02:BA:00:00:00:01")]
+        [InlineData("ButtonEdit", "10.10.0.32", null, false, "plc-io-new", "DCP set name \"plc-io-new\"", "02:3C:00:00:00:05")]
+        [InlineData("DoubleClick", "10.10.0.61", null, false, null, "IBTP set IP configuration", "02:BA:00:00:00:02", "02:BA:00:00:00:03", "02:BA:00:00:00:04")]
+        [InlineData("F2", "10.10.0.51", "10.10.0.254", false, null, "IBTP set IP configuration", "02:BA:00:00:00:07")]
+        public void ChangeSetsTheNewConfigurationInTheDevices(string entry, string ip, string gateway, bool temporary, string name, string printed, params string[] macs)
         {
             UiHost.ResetSettings();
             using (var host = new UiHost())
@@ -51,7 +52,9 @@ namespace ServiceTool.Tests
                     var edit = Dialogs.Answer<EditForm>(host);
                     host.Do(ui =>
                     {
-                        edit.TextBox_Ip.Text = ip;
+                        // In rotary mode the switches fix the last segment, which only the label shows.
+                        edit.TextBox_Ip.Text = edit.Label_LastIpSegment.Visible ? ip.Substring(0, ip.LastIndexOf('.')) : ip;
+                        edit.TextBox_Gateway.Text = gateway ?? edit.TextBox_Gateway.Text;
                         edit.CheckBox_SetIpTemporary.Checked = temporary;
                         edit.TextBox_NewName.Text = name ?? edit.TextBox_NewName.Text;
                     });
@@ -65,6 +68,7 @@ namespace ServiceTool.Tests
                     var first = IPAddress.Parse(ip).GetAddressBytes()[3];
                     Assert.Equal(macs.Select((m, i) => "10.10.0." + (first + i)).ToArray(), ips);
                     Assert.Equal(name ?? before[0][2], host.Row(macs[0])[2]);
+                    Assert.Equal(gateway ?? before[0][5], host.Row(macs[0])[5]);
                     Assert.Equal(macs.Length, FeatureDialogs.StandInSince(mark, printed).Length);
                 }
                 finally

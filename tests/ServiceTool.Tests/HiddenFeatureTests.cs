@@ -29,6 +29,9 @@ namespace ServiceTool.Tests
                 Assert.False(host.Item("toolStripDropDownButton_Features").Available);
                 host.HiddenFeatureMode();
                 Assert.True(host.Item("toolStripDropDownButton_Features").Available);
+                // Each switch shows the state of its search: all on but MTXP.
+                var switches = new[] { "Ibtp", "Mtxp", "Dcp", "Argee", "Beep" }.Select(p => "toolStripComboBox_" + p + "OnOff");
+                Assert.Equal(new[] { "On", "Off", "On", "On", "On" }, switches.Select(n => host.Get(ui => host.Item(n).Text)));
 
                 host.SetCombo("toolStripComboBox_IbtpOnOff", 1);
                 host.Search();

@@ -195,6 +195,9 @@ namespace Brarivik.ServiceTool {
         /// runs, and rotary mode keeps its previous value.
         /// </summary>
         public void InitEditForm(List<IpConfigurationDevice> ipConfigurationsOfSelectedDevices, List<IPAddress> allIpAddresses, List<IPAddress> allSubNetMaskIpAddresses, List<IPAddress> allGatewayAddresses, List<string> allDeviceNames, bool isEditIpPossible) {
+            // The form is reused, so an earlier opening must not count while this one is filled.
+            _formInitialized = false;
+            _oldName = string.Empty;
             _isIpConfigurationChanged = false;
             _allIpAddresses = allIpAddresses;
             _allSubNetMaskIpAddresses = allSubNetMaskIpAddresses;
@@ -240,9 +243,9 @@ namespace Brarivik.ServiceTool {
                     if (configuration.IpAddress != null) {
                         const string rotaryModeTextBoxSeparator = ".";
                         string[] ipBytes = configuration.IpAddress.ToString().Split('.');
-                        // Splits the dotted text into four parts. The last part goes to the label,
+                        // Splits the dotted text into four parts. The last part goes to the label with its dot,
                         // since the switches fix it.
-                        Label_LastIpSegment.Text = ipBytes[3];
+                        Label_LastIpSegment.Text = rotaryModeTextBoxSeparator + ipBytes[3];
                         TextBox_Ip.Text = string.Join(rotaryModeTextBoxSeparator, ipBytes.Take(3));
                     }
                     TextBox_Ip.SelectAll();
@@ -290,7 +293,7 @@ namespace Brarivik.ServiceTool {
                     TextBox_Ip.Width = Convert.ToInt16(Floor(70 * GetDpiScalingFactor()));
                     const string rotaryModeTextBoxSeparator = ".";
                     string[] ipBytes = configuration.IpAddress.ToString().Split('.');
-                    Label_LastIpSegment.Text = ipBytes[3];
+                    Label_LastIpSegment.Text = rotaryModeTextBoxSeparator + ipBytes[3];
                     // The common prefix is shown only when all selected devices share their first
                     // three bytes. Otherwise the box starts empty.
                     if (AreIpSegmentsTheSame(ips, new byte[] {0, 1, 2})) {
@@ -816,6 +819,7 @@ namespace Brarivik.ServiceTool {
             this.TextBox_NewName.Size = new Size(244, 20);
             this.TextBox_NewName.TabIndex = 1;
             this.TextBox_NewName.TextChanged += new EventHandler(this.TextBox_NewName_TextChanged);
+            this.TextBox_NewName.KeyPress += new KeyPressEventHandler(this.TextBox_NewName_KeyPress);
             // 
             // groupBox_NameChange
             // 

@@ -34,6 +34,7 @@ namespace Brarivik.ServiceTool
 			toolStripComboBox_MtxpOnOff.SelectedIndex = _mtxpScanEnabled ? 0 : 1;
 			toolStripComboBox_DcpOnOff.SelectedIndex = _dcpScanEnabled ? 0 : 1;
 			toolStripComboBox_ArgeeOnOff.SelectedIndex = _argeeScanEnabled == true ? 0 : 1;
+			toolStripComboBox_BeepOnOff.SelectedIndex = _beepScanEnabled ? 0 : 1;
 			toolStripComboBox_CheckFunctionAvailabilityOnOff.SelectedIndex = _checkFunctionAvailability == true ? 0 : 1;
 		}
 

@@ -257,7 +257,8 @@ namespace Brarivik.ServiceTool
                 {
                     ipAddressesOfFailedDevices.Add(ipAddress);
                 }
-                StartArgeeScan(networkAdapterIp, macAddress, ipAddress);
+                // Read again on this thread, so the buttons below follow the state read back.
+                StartArgeeScanRequests(argeeCommunication, macAddress, ipAddress);
             }
             if (ipAddressesOfFailedDevices.Count > 0)
             {
