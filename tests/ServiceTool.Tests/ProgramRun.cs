@@ -31,6 +31,8 @@ namespace ServiceTool.Tests
                 domain.SetData("step", step);
                 domain.DoCallBack(RunStep);
                 main.Join(20000);
+                // The domain stays loaded; its log4net would keep ServiceTool.log open for the rest of the run.
+                domain.DoCallBack(log4net.LogManager.Shutdown);
             }
         }
 
