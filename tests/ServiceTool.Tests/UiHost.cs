@@ -19,6 +19,7 @@ namespace ServiceTool.Tests
     internal sealed class UiHost : IDisposable
     {
         private readonly Thread _thread;
+        private readonly List<Form> _dialogs = new List<Form>();
 
         public UiHost(Action beforeStart = null)
         {
@@ -175,6 +176,7 @@ namespace ServiceTool.Tests
         {
             Form found = null;
             WaitUntil(() => (found = Get(ui => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != ui && f.Visible && fits(f)))) != null, timeoutMs, "no dialog opened");
+            _dialogs.Add(found);
             return found;
         }
 
@@ -218,6 +220,9 @@ namespace ServiceTool.Tests
 
         public void Dispose()
         {
+            // A closed dialog's loop still runs what was posted before it ends. Mono posts no quit
+            // message for a window closed inside that loop, so Application.Run would wait for ever.
+            SpinWait.SpinUntil(() => !_dialogs.Any(f => f.Modal), 5000);
             if (_thread == null && !Ui.IsDisposed)
             {
                 Start(ui => ui.Close());
