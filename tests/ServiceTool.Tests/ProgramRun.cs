@@ -24,7 +24,10 @@ namespace ServiceTool.Tests
             }
             foreach (var step in steps)
             {
-                var domain = AppDomain.CreateDomain("ServiceTool", null, AppDomain.CurrentDomain.SetupInformation);
+                // No shadow copy, as in a real start: Mono's is not safe while two threads load one file.
+                var setup = AppDomain.CurrentDomain.SetupInformation;
+                setup.ShadowCopyFiles = "false";
+                var domain = AppDomain.CreateDomain("ServiceTool", null, setup);
                 var main = new Thread(() => domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceTool.exe")));
                 main.SetApartmentState(ApartmentState.STA);
                 main.Start();
