@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Brarivik.Argee;
 using Brarivik.Argee.ProgramDownload;
 using Brarivik.ServiceTool;
 using Xunit;
@@ -81,6 +82,13 @@ namespace ServiceTool.Tests
                     host.WaitForCell(Locked, FeatureDialogs.ArgeeColumn, "running: Conveyor");
                     ChangeLock(host, "toolStripMenuItem_LockArgeeProgram", "1234");
                     host.WaitForCell(Locked, FeatureDialogs.ArgeeColumn, "running: Conveyor, locked");
+                    // A device whose login gets no answer is named too.
+                    host.AddSilentDevice("02:BA:00:00:00:98", "10.10.0.98", 500);
+                    host.Do(ui => ui.FoundNewArgeeDevice(null, new ArgeeDeviceEventArgs(new ArgeeDevice { MacAddress = FeatureDialogs.Mac("02:BA:00:00:00:98"), IsLocked = true })));
+                    host.Select("02:BA:00:00:00:98");
+                    host.Click("toolStripMenuItem_UnlockArgeeProgram");
+                    host.AnswerMessageBox(DialogResult.Yes);
+                    Assert.EndsWith("10.10.0.98", host.AnswerMessageBox(DialogResult.OK));
                 }
                 finally
                 {

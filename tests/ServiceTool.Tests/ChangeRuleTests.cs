@@ -23,12 +23,15 @@ namespace ServiceTool.Tests
                 new[] { "01", "10.10.0.21", "255.255.255.0", null, "IP address 10.10.0.21 already exists" },
                 new[] { "01", "10.10.0.12", "255.0.255.0", null, "Invalid netmask." },
                 new[] { "05", "10.10.0.31", "255.255.255.0", "Plc_IO", "Only lowercase letters" },
-                new[] { "02,03,04", "10.10.0.254", "255.255.255.0", null, "Insufficient IP range." }
+                new[] { "02,03,04", "10.10.0.254", "255.255.255.0", null, "Insufficient IP range." },
+                // Two rotary devices keep their addresses, the mask changes: no message, Write enabled.
+                new[] { "07,98", "10.10.0", "255.255.0.0", null, "" }
             };
             UiHost.ResetSettings();
             using (var host = new UiHost())
             {
                 host.Search();
+                host.AddSilentDevice("02:BA:00:00:00:98", "10.10.0.52", 52);
                 foreach (var c in cases)
                 {
                     host.Select(Macs(c[0]));
@@ -45,7 +48,7 @@ namespace ServiceTool.Tests
                         edit.TextBox_NewName.Text = c[3] ?? edit.TextBox_NewName.Text;
                     });
                     Assert.Contains(c[4], status());
-                    Assert.False(host.Get(ui => edit.Button_Write.Enabled), c[4]);
+                    Assert.Equal(c[4] == "", host.Get(ui => edit.Button_Write.Enabled));
                     CancelEditForm(host);
                 }
             }

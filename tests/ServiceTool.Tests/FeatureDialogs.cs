@@ -4,6 +4,7 @@ using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using Brarivik.Argee;
+using Brarivik.Protocols.Ibtp;
 using Brarivik.ServiceTool;
 using Xunit;
 
@@ -99,6 +100,16 @@ namespace ServiceTool.Tests
         public static System.Net.NetworkInformation.PhysicalAddress Mac(string mac)
         {
             return System.Net.NetworkInformation.PhysicalAddress.Parse(mac.Replace(':', '-'));
+        }
+
+        /// <summary>
+        /// Lists an IBTP device that is not in devices.txt and whose version is unknown. Its
+        /// answer is dated ahead, so it passes each presence check, and nothing else answers.
+        /// </summary>
+        public static void AddSilentDevice(this UiHost host, string mac, string ip, int mode)
+        {
+            host.Do(ui => ui.FoundNewIbtpDevice(null, new IbtpDeviceEventArgs(new IbtpDevice { MacAddress = Mac(mac), IpAddress = IPAddress.Parse(ip), NetworkAdapterIp = IPAddress.Parse("10.10.0.1"), AddressMode = mode, SupportsIpConfigurationChange = true, ReceivedDateTime = DateTime.MaxValue })));
+            UiHost.WaitUntil(() => host.Row(mac) != null, 5000, mac + " listed");
         }
     }
 }

@@ -500,8 +500,8 @@ namespace Brarivik.ServiceTool {
             return (newIpAddress != null);
         }
         /// <summary>
-        /// Stops at the first duplicate. An address equal to the old one is not counted, so a
-        /// device keeping its own address does not collide with itself.
+        /// Stops at the first duplicate. An address equal to the device's own one is not counted,
+        /// so a device keeping its own address does not collide with itself.
         /// </summary>
         private bool CheckIpRange(out List<string> checkIpRangeErrorMessages) {
             bool checkIpRange = true;
@@ -515,7 +515,7 @@ namespace Brarivik.ServiceTool {
                 } else {
                     TryToGetNewIpFromTextBoxes(out newIpAddress, index);
                 }
-                if ((newIpAddress != null) && (!newIpAddress.Equals(_oldIpAddress)) &&
+                if ((newIpAddress != null) && (!newIpAddress.Equals(ipConfiguration.IpAddress)) &&
                     _allIpAddresses.Contains(newIpAddress)) {
                     checkIpRangeErrorMessages.Add(_ipathelpers.GetTranslation("IP address") + " " + newIpAddress +
                                                   _ipathelpers.GetTranslation(" already exists"));
@@ -628,7 +628,9 @@ namespace Brarivik.ServiceTool {
         }
         private double GetDpiScalingFactor() {
             // 96 DPI is the unscaled baseline, e.g. 120 DPI gives 1.25.
-            return CreateGraphics().DpiX / 96.0;
+            using (Graphics graphics = CreateGraphics()) {
+                return graphics.DpiX / 96.0;
+            }
         }
         #endregion
         #endregion

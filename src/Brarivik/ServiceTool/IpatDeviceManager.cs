@@ -53,7 +53,10 @@ namespace Brarivik.ServiceTool
 
         internal void Reset()
         {
-            _devices.Clear();
+            lock (_lockForFindAll)
+            {
+                _devices.Clear();
+            }
         }
 
         /// <summary>

@@ -432,8 +432,8 @@ namespace Brarivik.ServiceTool {
                 var supportsEthernetIpConfiguration = eipCommunication.SupportsEthernetIpConfiguration(ipAddress);
                 if (supportsEthernetIpConfiguration) {
                     var ipatDeviceToAdd = new IpatDevice {
-                        Identifier = _macOfSelectedDevice,
-                        MacAddress = _macOfSelectedDevice,
+                        Identifier = identifier,
+                        MacAddress = (PhysicalAddress)identifier,
                         SupportsEthernetIpConfiguration = true
                     };
                     _ipatDeviceManager.Add(ipatDeviceToAdd);
@@ -525,11 +525,12 @@ namespace Brarivik.ServiceTool {
                                     ipAddressesOfWhichLockSettingFailed.Add(ipAddressOfDevice);
                                 } else if (tryToLoginResult ==
                                            Brarivik.Argee.ArgeeCommunication.TryToLoginResult.NoAnswer) {
-                                    // A login that gets no answer is collected separately, and
-                                    // only the failures listed above are reported to the user.
+                                    // A login that gets no answer is collected separately and
+                                    // reported with the failures listed above.
                                     ipAddressesOfWhichLockSettingFailedDueToLogin.Add(ipAddressOfDevice);
                                 }
                             }
+                            ipAddressesOfWhichLockSettingFailed.AddRange(ipAddressesOfWhichLockSettingFailedDueToLogin);
                             var messageBoxAboutChangeWriteProtectionResult = new StringBuilder();
                             if (ipAddressesOfWhichLockSettingFailed.Count > 0) {
                                 messageBoxAboutChangeWriteProtectionResult.AppendLine(

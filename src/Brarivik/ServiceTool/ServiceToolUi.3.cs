@@ -582,7 +582,7 @@ namespace Brarivik.ServiceTool
 								IpAddress = ipAddress3,
 								SubNetMask = subNetMask,
 								NetworkAdapterIp = ipAddress2,
-								IsDcpDevice = true
+								IsDcpDevice = isDcpDevice2
 							};
 							this._ipatDeviceManager.Add(newDevice);
 						}
@@ -663,6 +663,10 @@ namespace Brarivik.ServiceTool
 			{
 				ServiceToolUi.log.Warn("Ping failed");
 				ServiceToolUi.log.Warn(ex.ToString());
+			}
+			finally
+			{
+				ping.Dispose();
 			}
 			return result;
 		}

@@ -789,9 +789,7 @@ namespace Brarivik.ServiceTool
 			// at the first tick after 6.3 s.
 			if (_scanStopwatch.ElapsedMilliseconds >= _scanTime && DateTime.Now.Subtract(_lastDeviceFoundDateTime).TotalMilliseconds > 1500.0)
 			{
-				// TimeSpan.Milliseconds is only the 0–999 millisecond component, not the total, so
-				// a 2.3 s gap is logged as 300.
-				log.Debug("Time since last found device = " + DateTime.Now.Subtract(_lastDeviceFoundDateTime).Milliseconds);
+				log.Debug("Time since last found device = " + DateTime.Now.Subtract(_lastDeviceFoundDateTime).TotalMilliseconds);
 				log.Debug("Scanning aborted after " + _scanStopwatch.ElapsedMilliseconds);
 				ScanningFinished(withUiUpdate: true);
 			}

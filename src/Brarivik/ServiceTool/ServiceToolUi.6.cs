@@ -772,8 +772,6 @@ namespace Brarivik.ServiceTool
         {
             if (_listView.SelectedItems.Count > 0)
             {
-                // The selection lists are rebuilt only when something is selected. When the
-                // selection becomes empty, the previous values and button states are kept.
                 _macListOfSelectedDevices.Clear();
 
                 foreach (ListViewItem item in _listView.SelectedItems)
@@ -828,14 +826,20 @@ namespace Brarivik.ServiceTool
                     if (!_ipatDeviceManager.GetSupportsEthernetIpConfiguration(_macOfSelectedDevice))
                     {
                         // The check runs on a separate thread so it does not block the UI. The
-                        // lambda reads the _macOfSelectedDevice field when the thread runs, not
-                        // when it is created, so a later change of selection can change the device
-                        // it checks.
-                        var threadDcp = new Thread(() => CheckIfDeviceSupportsEthernetIpConfiguration(_macOfSelectedDevice));
+                        // device is taken now, so a later change of selection does not change it.
+                        var macOfSelectedDevice = _macOfSelectedDevice;
+                        var threadDcp = new Thread(() => CheckIfDeviceSupportsEthernetIpConfiguration(macOfSelectedDevice));
                         threadDcp.Start();
                     }
                 }
 
+                CheckButtons();
+            }
+            else
+            {
+                // An empty selection leaves no device for the buttons to act on.
+                _macOfSelectedDevice = null;
+                _macListOfSelectedDevices.Clear();
                 CheckButtons();
             }
         }

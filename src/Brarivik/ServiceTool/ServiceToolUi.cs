@@ -1113,7 +1113,7 @@ namespace Brarivik.ServiceTool
             _ipatDeviceManager.Add(args.IbtpDevice);
 
             // Check if type could not be retrieved via IBTP.
-            if (args.IbtpDevice.Type == "" || args.IbtpDevice.Version.Equals(null))
+            if (args.IbtpDevice.Type == "" || args.IbtpDevice.Version == null)
             {
                 // The MTXP lookup is a fallback for devices whose type or version IBTP did not
                 // deliver. It runs only if MTXP scanning is on and an MTXP scan exists for the
