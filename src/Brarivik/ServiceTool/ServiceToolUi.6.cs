@@ -25,6 +25,8 @@ namespace Brarivik.ServiceTool
 
         private Point LastMousePos { get; set; }
 
+        private Font _selectionFontUnderline;
+
         // Delegates
         // delegate members --> MemberName + "Delegate"
         public delegate void AddDeviceToListViewDelegateCallback(IpatDevice currentDevice);
@@ -463,7 +465,7 @@ namespace Brarivik.ServiceTool
             listViewItem.UseItemStyleForSubItems = false;
             ListViewItem.ListViewSubItem newSubItem;
 
-            var SelectionfontUnderline = new Font(_listView.Font.FontFamily, _listView.Font.Size, FontStyle.Underline | FontStyle.Underline);
+            var SelectionfontUnderline = _selectionFontUnderline ?? (_selectionFontUnderline = new Font(_listView.Font.FontFamily, _listView.Font.Size, FontStyle.Underline | FontStyle.Underline));
 
             if (currentViewDevice.IsBrarivikDevice)
             {
@@ -509,14 +511,14 @@ namespace Brarivik.ServiceTool
                     {
                         newSubItem.BackColor = Color.OrangeRed;
                         newSubItem.ForeColor = Color.Black;
-                        newSubItem.Font = new Font(_listView.Font.FontFamily, _listView.Font.Size);
+                        newSubItem.Font = _listView.Font;
                         newSubItem.Tag = "Invalid IP address. Non of available communication protocols provides legal IP address for this device.";
                     }
                     else if (currentViewDevice.HasIpConflict)
                     {
                         newSubItem.BackColor = Color.OrangeRed;
                         newSubItem.ForeColor = Color.Black;
-                        newSubItem.Font = new Font(_listView.Font.FontFamily, _listView.Font.Size);
+                        newSubItem.Font = _listView.Font;
                         newSubItem.Tag = "Conflicted IP addresses. Multiple devices have the same address";
                     }
                     else
