@@ -772,10 +772,10 @@ namespace Brarivik.ServiceTool
 
         public void LvSelectedIndexChanged()
         {
+            _macListOfSelectedDevices.Clear();
+
             if (_listView.SelectedItems.Count > 0)
             {
-                _macListOfSelectedDevices.Clear();
-
                 foreach (ListViewItem item in _listView.SelectedItems)
                 {
                     var txtMacAddress = item.SubItems[_columns["mac"].Id].Text.Replace(":", "-");
@@ -834,16 +834,14 @@ namespace Brarivik.ServiceTool
                         threadDcp.Start();
                     }
                 }
-
-                CheckButtons();
             }
             else
             {
                 // An empty selection leaves no device for the buttons to act on.
                 _macOfSelectedDevice = null;
-                _macListOfSelectedDevices.Clear();
-                CheckButtons();
             }
+
+            CheckButtons();
         }
 
         private void UpdateColumnVisibility(bool isExpertMode)
