@@ -11,7 +11,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J9 ARGEE: 02:BA:00:00:00:07 has ARGEE without a program (and an EtherNet/IP PLC
+    /// ARGEE: 02:BA:00:00:00:07 has ARGEE without a program (and an EtherNet/IP PLC
     /// connection), 02:BA:00:00:00:01 runs a write-protected program behind password 1234.
     /// </summary>
     public class ArgeeTests

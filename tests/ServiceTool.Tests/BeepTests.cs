@@ -9,7 +9,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J10 BEEP: master 02:BA:00:00:00:02 (10.10.0.21) with slaves 02:BA:00:00:00:03 and :04.
+    /// BEEP: master 02:BA:00:00:00:02 (10.10.0.21) with slaves 02:BA:00:00:00:03 and :04.
     /// </summary>
     public class BeepTests
     {

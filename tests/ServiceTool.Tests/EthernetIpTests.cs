@@ -7,7 +7,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J8 EtherNet/IP configuration.
+    /// EtherNet/IP configuration.
     /// </summary>
     public class EthernetIpTests
     {

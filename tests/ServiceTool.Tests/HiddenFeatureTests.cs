@@ -9,7 +9,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J14 hidden feature mode (Ctrl+Alt+F) and its Features menu.
+    /// Hidden feature mode (Ctrl+Alt+F) and its Features menu.
     /// </summary>
     public class HiddenFeatureTests
     {

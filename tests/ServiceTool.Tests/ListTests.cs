@@ -9,7 +9,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J3 list: sorting, the columns menu, expert view and address conflicts.
+    /// List: sorting, the columns menu, expert view and address conflicts.
     /// </summary>
     public class ListTests
     {

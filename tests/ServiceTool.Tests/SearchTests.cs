@@ -5,7 +5,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J2 search.
+    /// Search.
     /// </summary>
     public class SearchTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J1 start and J13 startup options.
+    /// Start and startup options.
     /// </summary>
     public class StartTests
     {

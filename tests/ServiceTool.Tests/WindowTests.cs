@@ -10,7 +10,7 @@ using Xunit;
 namespace ServiceTool.Tests
 {
     /// <summary>
-    /// J11 clipboard, J12 language and J16 close.
+    /// Clipboard, language and close.
     /// </summary>
     public class WindowTests
     {
