@@ -83,7 +83,7 @@ namespace ServiceTool.Tests
                 UiHost.WaitUntil(() => host.Get(ui => test.Controls["textBox_Answer"].Text).Contains("Type: BRV-IO16-DXP"), 5000, "the IBTP answer");
                 host.ClickButton(test, "button_Close");
 
-                host.ClickAndWait("ListToolStripMenuItem_LogInteralDeviceList");
+                host.ClickAndWait("ListToolStripMenuItem_LogInternalDeviceList");
                 var log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceTool.log"));
                 Assert.Contains("Identifier\tNetworkAdapterIp\tMacAddress\tIpAddress", log);
                 Assert.Contains("02BA00000006\t10.10.0.1\t02BA00000006\t10.10.0.41\t255.255.255.0\t10.10.0.1\t", log);

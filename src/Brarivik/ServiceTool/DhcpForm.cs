@@ -21,7 +21,7 @@ namespace Brarivik.ServiceTool
 		public uint LeaseTime { get; private set; } = uint.MaxValue;
 		public System.Windows.Forms.ListView ListView;
 		private List<string> _ipCollectionList = new List<string>();
-		private string _backupedLeaseTimeString;
+		private string _savedLeaseTimeString;
 
 		private System.ComponentModel.IContainer components;
 		internal System.Windows.Forms.StatusStrip StatusBar;
@@ -44,7 +44,7 @@ namespace Brarivik.ServiceTool
 			Load += new System.EventHandler(this.DhcpForm_Load);
 			InitializeComponent();
 			_ipathelpers = IpatHelpers.HelpersInstance;
-			_backupedLeaseTimeString = _infiniteLeaseTime.ToString();
+			_savedLeaseTimeString = _infiniteLeaseTime.ToString();
 		}
 		#endregion
 
@@ -157,7 +157,7 @@ namespace Brarivik.ServiceTool
 			}
 		}
 
-		public string GetSelectecNetworkAdapterIp()
+		public string GetSelectedNetworkAdapterIp()
 		{
 			return _ipCollectionList[ComboBox_Adapter.SelectedIndex];
 		}
@@ -238,11 +238,11 @@ namespace Brarivik.ServiceTool
 			}
 		}
 
-		private void checkBox_LeaseTimePermanent_CheckedChanged(object sender, EventArgs e)
+		private void checkBox_LeaseTimeInfinite_CheckedChanged(object sender, EventArgs e)
 		{
 			if (checkBox_LeaseTimeInfinite.Checked)
 			{
-				_backupedLeaseTimeString = TextBox_LeaseTime.Text;
+				_savedLeaseTimeString = TextBox_LeaseTime.Text;
 				TextBox_LeaseTime.Enabled = false;
 				LeaseTime = _infiniteLeaseTime;
 				StatusBar.Items[0].Text = "";
@@ -253,7 +253,7 @@ namespace Brarivik.ServiceTool
 			{
 				try
 				{
-					TextBox_LeaseTime.Text = _backupedLeaseTimeString;
+					TextBox_LeaseTime.Text = _savedLeaseTimeString;
 					LeaseTime = Convert.ToUInt32(TextBox_LeaseTime.Text);
 				}
 				catch
@@ -261,7 +261,7 @@ namespace Brarivik.ServiceTool
 					TextBox_LeaseTime.Text = _infiniteLeaseTime.ToString();
 					LeaseTime = _infiniteLeaseTime;
 				}
-				_backupedLeaseTimeString = "";
+				_savedLeaseTimeString = "";
 				TextBox_LeaseTime.Enabled = true;
 			}
 		}
@@ -339,7 +339,7 @@ namespace Brarivik.ServiceTool
 			this.checkBox_LeaseTimeInfinite.TabIndex = 18;
 			this.checkBox_LeaseTimeInfinite.Text = "[LeaseTimePermanent]";
 			this.checkBox_LeaseTimeInfinite.UseVisualStyleBackColor = true;
-			this.checkBox_LeaseTimeInfinite.CheckedChanged += new System.EventHandler(this.checkBox_LeaseTimePermanent_CheckedChanged);
+			this.checkBox_LeaseTimeInfinite.CheckedChanged += new System.EventHandler(this.checkBox_LeaseTimeInfinite_CheckedChanged);
 			// 
 			// TextBox_LeaseTime
 			// 

@@ -257,8 +257,8 @@ namespace Brarivik.ServiceTool
             // Find all IpatDevices with same identifier
             List<IpatDevice> ipatDevices = GetAllIpatDevicesWithIdentifier(identifier);
 
-            List<IPAddress> ipAdressList = new List<IPAddress>();
-            List<PhysicalAddress> macAdressList = new List<PhysicalAddress>();
+            List<IPAddress> ipAddressList = new List<IPAddress>();
+            List<PhysicalAddress> macAddressList = new List<PhysicalAddress>();
             List<object> identifierList = new List<object>();
             List<string> networkAdapterList = new List<string>();
             List<string> protocolList = new List<string>();
@@ -301,7 +301,7 @@ namespace Brarivik.ServiceTool
                 if (iD.MacAddress != null)
                 {
                     viewDevice.MacAddress = String.Join(":", iD.MacAddress.GetAddressBytes().Select(b => b.ToString("X2")));
-                    macAdressList.Add(iD.MacAddress);
+                    macAddressList.Add(iD.MacAddress);
                 }
                 if (iD.IsDcpDevice)
                 {
@@ -311,7 +311,7 @@ namespace Brarivik.ServiceTool
                 if (iD.IpAddress != null)
                 {
                     viewDevice.IpAddress = iD.IpAddress.ToString();
-                    ipAdressList.Add(iD.IpAddress);
+                    ipAddressList.Add(iD.IpAddress);
                 }
                 if (iD.SubNetMask != null)
                 {
@@ -795,7 +795,7 @@ namespace Brarivik.ServiceTool
         /// This returns the master MAC from the last slave record, or null if there is no slave
         /// record.
         /// </summary>
-        internal PhysicalAddress GetBeepMasterMacAdressFromSlave(object identifier)
+        internal PhysicalAddress GetBeepMasterMacAddressFromSlave(object identifier)
         {
             List<IpatDevice> ipatDevices = GetAllIpatDevicesWithIdentifier(identifier);
             PhysicalAddress physicalAddress = null;
@@ -874,7 +874,7 @@ namespace Brarivik.ServiceTool
         /// </summary>
         internal IPAddress GetIpAddress(object identifier, bool searchForIbtpIpAddresses, bool searchForDcpIpAddresses)
         {
-            IPAddress ipAdressTemp = null;
+            IPAddress ipAddress = null;
 
             List<IpatDevice> ipatDeviceList = new List<IpatDevice>();
 
@@ -918,11 +918,11 @@ namespace Brarivik.ServiceTool
                 // Get the last found IP address
                 foreach (IpatDevice iD in ipatDeviceList)
                 {
-                    ipAdressTemp = iD.IpAddress;
+                    ipAddress = iD.IpAddress;
                 }
             }
 
-            return ipAdressTemp;
+            return ipAddress;
         }
 
         /// <summary>

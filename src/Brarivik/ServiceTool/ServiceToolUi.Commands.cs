@@ -382,7 +382,7 @@ namespace Brarivik.ServiceTool
 					{
 						// A selected slave is represented by its master, so the frame goes to the
 						// master device.
-						list.Add(this._ipatDeviceManager.GetBeepMasterMacAdressFromSlave(current));
+						list.Add(this._ipatDeviceManager.GetBeepMasterMacAddressFromSlave(current));
 					}
 				}
 			}
@@ -467,7 +467,7 @@ namespace Brarivik.ServiceTool
 				if (flag2)
 				{
 					// Another DHCP server only causes a warning; the start still goes ahead.
-					bool flag3 = this._dhcpServer.IsAnotherDhcpServerPresent(IPAddress.Parse(this._dhcpForm.GetSelectecNetworkAdapterIp()));
+					bool flag3 = this._dhcpServer.IsAnotherDhcpServerPresent(IPAddress.Parse(this._dhcpForm.GetSelectedNetworkAdapterIp()));
 					if (flag3)
 					{
 						this.ShowErrorMessages(this, new ErrorMessagesEventArgs(new List<string>
@@ -478,7 +478,7 @@ namespace Brarivik.ServiceTool
 					// Stopping first releases any earlier instance before Start binds ports 67 and
 					// 68 again.
 					this._dhcpServer.Stop();
-					bool flag4 = this._dhcpServer.Start(this._dhcpForm.GetSelectecNetworkAdapterIp(), this._dhcpForm.LeaseTime);
+					bool flag4 = this._dhcpServer.Start(this._dhcpForm.GetSelectedNetworkAdapterIp(), this._dhcpForm.LeaseTime);
 					if (flag4)
 					{
 						this._isDhcpServerActive = true;

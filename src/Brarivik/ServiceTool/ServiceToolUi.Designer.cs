@@ -65,7 +65,7 @@ namespace Brarivik.ServiceTool
             this.toolStripComboBox_CheckFunctionAvailabilityOnOff = new System.Windows.Forms.ToolStripComboBox();
             this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripMenuItem_IbtpTestForm = new System.Windows.Forms.ToolStripMenuItem();
-            this.ListToolStripMenuItem_LogInteralDeviceList = new System.Windows.Forms.ToolStripMenuItem();
+            this.ListToolStripMenuItem_LogInternalDeviceList = new System.Windows.Forms.ToolStripMenuItem();
             this.ToolStripMenuItem_ShowActiveProtocols = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem_RfidHfReaderSetup = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem_DhcpServerListImport = new System.Windows.Forms.ToolStripMenuItem();
@@ -467,7 +467,7 @@ namespace Brarivik.ServiceTool
             this.toolStripComboBox_CheckFunctionAvailabilityOnOff,
             this.toolStripSeparator4,
             this.toolStripMenuItem_IbtpTestForm,
-            this.ListToolStripMenuItem_LogInteralDeviceList,
+            this.ListToolStripMenuItem_LogInternalDeviceList,
             this.ToolStripMenuItem_ShowActiveProtocols,
             this.toolStripMenuItem_RfidHfReaderSetup,
             this.toolStripMenuItem_DhcpServerListImport});
@@ -530,11 +530,11 @@ namespace Brarivik.ServiceTool
             this.toolStripMenuItem_IbtpTestForm.Text = "IBTP test form";
             this.toolStripMenuItem_IbtpTestForm.Click += new System.EventHandler(this.toolStripMenuItem_IbtpTestForm_Click);
             // 
-            // ListToolStripMenuItem_LogInteralDeviceList
+            // ListToolStripMenuItem_LogInternalDeviceList
             // 
-            this.ListToolStripMenuItem_LogInteralDeviceList.Name = "ListToolStripMenuItem_LogInteralDeviceList";
-            this.ListToolStripMenuItem_LogInteralDeviceList.Text = "Log internal device list";
-            this.ListToolStripMenuItem_LogInteralDeviceList.Click += new System.EventHandler(this.ListToolStripMenuItem_LogInteralDeviceList_Click);
+            this.ListToolStripMenuItem_LogInternalDeviceList.Name = "ListToolStripMenuItem_LogInternalDeviceList";
+            this.ListToolStripMenuItem_LogInternalDeviceList.Text = "Log internal device list";
+            this.ListToolStripMenuItem_LogInternalDeviceList.Click += new System.EventHandler(this.ListToolStripMenuItem_LogInternalDeviceList_Click);
             // 
             // ToolStripMenuItem_ShowActiveProtocols
             // 

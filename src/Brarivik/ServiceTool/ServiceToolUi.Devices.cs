@@ -410,7 +410,7 @@ namespace Brarivik.ServiceTool {
         }
 
 
-        private bool NoSelectedDeviceHasAnActivePclConnection() {
+        private bool NoSelectedDeviceHasAnActivePlcConnection() {
             // An empty selection returns false. So when nothing is selected, the EIP tool shows
             // the PLC caution text.
             var result = _macListOfSelectedDevices.Count != 0;
@@ -446,17 +446,17 @@ namespace Brarivik.ServiceTool {
 
 
         private string GetProductVersionForTitleBar(string originalProductVersion) {
-            var productVersionForTitelBar = originalProductVersion;
+            var productVersionForTitleBar = originalProductVersion;
             try {
                 var parts = originalProductVersion.Split('.');
                 if (parts.Length == 4) {
-                    productVersionForTitelBar = string.Join(".", parts.Take(3));
+                    productVersionForTitleBar = string.Join(".", parts.Take(3));
                 }
             } catch (Exception ex) {
                 log.Error("Failed to prepare product version.");
                 log.Error(ex.ToString());
             }
-            return productVersionForTitelBar;
+            return productVersionForTitleBar;
         }
 
 
@@ -658,7 +658,7 @@ namespace Brarivik.ServiceTool {
                         var ipAddressesOfDevices =
                             _macListOfSelectedDevices.Select(x => _ipatDeviceManager.GetIpAddress(x));
 
-                        var currentPclConnections = NoSelectedDeviceHasAnActivePclConnection()
+                        var currentPclConnections = NoSelectedDeviceHasAnActivePlcConnection()
                             ? string.Empty
                             : _ipatHelpers.GetTranslation("Caution: There is an active connection to a PLC.");
 

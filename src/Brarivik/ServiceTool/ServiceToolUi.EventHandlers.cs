@@ -158,7 +158,7 @@ namespace Brarivik.ServiceTool
 				UpdateStatusLabel();
 				CheckButtons();
 				ResizeListViewColumns();
-				AdjustIpatWindowWith(true);
+				AdjustIpatWindowWidth(true);
 				ToolStripProgressBar_Scan.Visible = false;
 				_listView.Sort();
 				UpdateAllListViewItems();
@@ -322,7 +322,7 @@ namespace Brarivik.ServiceTool
 			// does not close normally.
 			Settings.Default.ExpertMode = _expertMode;
 			Settings.Default.Save();
-			AdjustIpatWindowWith(false);
+			AdjustIpatWindowWidth(false);
 		}
 
 		private void toolStripMenuItem_IbtpTestForm_Click(object sender, EventArgs e)
@@ -483,7 +483,7 @@ namespace Brarivik.ServiceTool
 			LogoutOfDevice();
 		}
 
-		private void ListToolStripMenuItem_LogInteralDeviceList_Click(object sender, EventArgs e)
+		private void ListToolStripMenuItem_LogInternalDeviceList_Click(object sender, EventArgs e)
 		{
 			LogInternalDeviceList();
 		}
@@ -654,7 +654,7 @@ namespace Brarivik.ServiceTool
 			// 7 and 9 are the language ids for German and English; InitializeLanguage treats every
 			// value other than 7 as English.
 			InitializeLanguage(7);
-			AdjustIpatWindowWith(false);
+			AdjustIpatWindowWidth(false);
 		}
 
 		private void ButtonEnglish_Click(object sender, EventArgs e)
@@ -666,7 +666,7 @@ namespace Brarivik.ServiceTool
 		{
 			ButtonLanguage.Image = Resources.English2;
 			InitializeLanguage(9);
-			AdjustIpatWindowWith(false);
+			AdjustIpatWindowWidth(false);
 		}
 
 		public void InitializeLanguage(int languageId)

@@ -272,7 +272,7 @@ namespace Brarivik.ServiceTool
             }
         }
 
-        private int WithOfAllListViewColumns(ListView listview)
+        private int WidthOfAllListViewColumns(ListView listview)
         {
             var width = 0;
             for (var i = 0; i <= _listView.Columns.Count - 1; i++)
@@ -713,7 +713,7 @@ namespace Brarivik.ServiceTool
         public void LvMouseClick(MouseEventArgs e)
         {
             var selectedColumn = 0;
-            var orderOfColums = GetListViewColumnsInDisplayOrder(_listView);
+            var orderOfColumns = GetListViewColumnsInDisplayOrder(_listView);
 
             var x = e.X;
 
@@ -721,13 +721,13 @@ namespace Brarivik.ServiceTool
             // until it reaches zero or below, which finds the clicked column even after the user
             // has reordered columns. For example, with widths 40 and 120, X = 100 lands in the
             // second column. A click to the right of all columns leaves column 0 selected.
-            for (var i = 0; i <= orderOfColums.Count - 1; i++)
+            for (var i = 0; i <= orderOfColumns.Count - 1; i++)
             {
-                x -= orderOfColums[i].Width;
+                x -= orderOfColumns[i].Width;
 
                 if (x <= 0)
                 {
-                    selectedColumn = orderOfColums[i].Index;
+                    selectedColumn = orderOfColumns[i].Index;
                     break;
                 }
             }
@@ -852,7 +852,7 @@ namespace Brarivik.ServiceTool
         private void ShowExpertColumns(bool isExpertMode)
         {
             // Expert columns are found by their translated header text, so this must run after
-            // UpdateListViewColumnsLanguage. A missing match gives null, which SetColumnVisbility
+            // UpdateListViewColumnsLanguage. A missing match gives null, which SetColumnVisibility
             // ignores.
             var colBeep = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("BEEP"));
             var colMhzContext = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("ARGEE"));
@@ -871,18 +871,18 @@ namespace Brarivik.ServiceTool
             {
                 if (!isExpertMode)
                 {
-                    SetColumnVisbility(!expertColumns.Contains(col), col);
+                    SetColumnVisibility(!expertColumns.Contains(col), col);
                 }
                 else
                 {
-                    SetColumnVisbility(!hiddenColumns.Contains(i.ToString()), col);
+                    SetColumnVisibility(!hiddenColumns.Contains(i.ToString()), col);
                 }
 
                 i++;
             }
         }
 
-        private void SetColumnVisbility(bool isVisible, ColumnHeader header)
+        private void SetColumnVisibility(bool isVisible, ColumnHeader header)
         {
             if (header == null)
             {

@@ -228,7 +228,7 @@ namespace Brarivik.ServiceTool
         private OpenFileDialog openFileDialog_DhcpServerListImport;
         private ToolStripMenuItem toolStripMenuItem_RfidHfReaderSetup;
         private ToolStripMenuItem logoutToolStripMenuItem_Logout;
-        private ToolStripMenuItem ListToolStripMenuItem_LogInteralDeviceList;
+        private ToolStripMenuItem ListToolStripMenuItem_LogInternalDeviceList;
         private ToolStripMenuItem ToolStripMenuItem_ShowActiveProtocols;
         private ToolStripMenuItem toolStripMenuItem_AutoScan;
         private ToolStripDropDownButton toolStripDropDownButton_Beep;

@@ -237,7 +237,7 @@ namespace Brarivik.ServiceTool
 			this.SetFeatureEnableState();
 			this.ActiveControl = this._listView;
 			this.CheckButtons();
-			this.AdjustIpatWindowWith(false);
+			this.AdjustIpatWindowWidth(false);
 			SetDoubleBuffered(this._listView);
 			this._activePlcConnectionForm = new ActivePlcConnectionForm();
 			this._mainFormInitialized = true;
@@ -323,7 +323,7 @@ namespace Brarivik.ServiceTool
 		/// Width is the larger of all list columns plus 50 and all counted toolbar items plus 40;
 		/// with growthOnly set, the window only grows.
 		/// </summary>
-		private void AdjustIpatWindowWith(bool growthOnly = false)
+		private void AdjustIpatWindowWidth(bool growthOnly = false)
 		{
 			int num = 40;
 			foreach (ToolStripItem toolStripItem in this.toolStripMenu.Items)
@@ -336,7 +336,7 @@ namespace Brarivik.ServiceTool
 					num += toolStripItem.Width;
 				}
 			}
-			int num2 = Math.Max(this.WithOfAllListViewColumns(this._listView) + 50, num);
+			int num2 = Math.Max(this.WidthOfAllListViewColumns(this._listView) + 50, num);
 			bool flag2 = !growthOnly || num2 > base.Width;
 			if (flag2)
 			{
