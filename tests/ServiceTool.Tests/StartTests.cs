@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Brarivik.ServiceTool;
 using Brarivik.ServiceTool.Properties;
 using Xunit;
 
@@ -38,7 +39,7 @@ namespace ServiceTool.Tests
         public void StartAppliesTheSavedLanguageExpertViewAndHiddenColumns()
         {
             UiHost.ResetSettings();
-            Settings.Default.LanguageId = 7;
+            Settings.Default.LanguageId = (int)LanguageIds.German;
             Settings.Default.HiddenColumns = "2";
             Settings.Default.Save();
             using (var host = new UiHost())

@@ -14,15 +14,14 @@ namespace Brarivik.ServiceTool
     /// </summary>
     public class IpatHelpers
     {
-        private const int GermanLanguageId = 7;
         private const string TranslationFileName = "Translations.txt";
 
         public static IpatHelpers HelpersInstance { get; } = new IpatHelpers();
 
         /// <summary>
-        /// 7 = German, any other value = English.
+        /// German, any other value = English.
         /// </summary>
-        public int _languageId = 9;
+        public int _languageId = (int)LanguageIds.English;
 
         private readonly Dictionary<string, string> _germanTexts = new Dictionary<string, string>();
 
@@ -53,13 +52,13 @@ namespace Brarivik.ServiceTool
         }
 
         /// <summary>
-        /// Returns the German text for language 7, else the English text. A text without an
+        /// Returns the German text for German, else the English text. A text without an
         /// entry is returned unchanged.
         /// </summary>
         public string GetTranslation(string text, int languageId)
         {
             string german;
-            if (languageId == GermanLanguageId && text != null && _germanTexts.TryGetValue(text, out german))
+            if (languageId == (int)LanguageIds.German && text != null && _germanTexts.TryGetValue(text, out german))
             {
                 return german;
             }

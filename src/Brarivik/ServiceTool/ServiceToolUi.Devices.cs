@@ -653,7 +653,7 @@ namespace Brarivik.ServiceTool {
                     // device.
                     if (CheckAndShowWarningMessageBox(_ipatDeviceManager.GetEthernetIpConfigurationWarning(_macOfSelectedDevice))) {
                         // Language ID 7 selects German; every other ID falls back to English.
-                        string language = _ipatHelpers._languageId == 7 ? "de" : "en";
+                        string language = _ipatHelpers._languageId == (int)LanguageIds.German ? "de" : "en";
 
                         var ipAddressesOfDevices =
                             _macListOfSelectedDevices.Select(x => _ipatDeviceManager.GetIpAddress(x));

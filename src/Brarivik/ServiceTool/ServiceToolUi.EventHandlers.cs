@@ -653,7 +653,7 @@ namespace Brarivik.ServiceTool
 			ButtonLanguage.Image = Resources.German2;
 			// 7 and 9 are the language ids for German and English; InitializeLanguage treats every
 			// value other than 7 as English.
-			InitializeLanguage(7);
+			InitializeLanguage((int)LanguageIds.German);
 			AdjustIpatWindowWidth(false);
 		}
 
@@ -665,7 +665,7 @@ namespace Brarivik.ServiceTool
 		public void ButEnglishClick()
 		{
 			ButtonLanguage.Image = Resources.English2;
-			InitializeLanguage(9);
+			InitializeLanguage((int)LanguageIds.English);
 			AdjustIpatWindowWidth(false);
 		}
 
@@ -673,7 +673,7 @@ namespace Brarivik.ServiceTool
 		{
 			// The UI culture is set on the current thread only, so it must run on the UI thread to
 			// affect resource lookups for the form.
-			Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo((languageId == 7) ? "de-DE" : "en-US");
+			Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo((languageId == (int)LanguageIds.German) ? "de-DE" : "en-US");
 			_ipatHelpers._languageId = languageId;
 			Settings.Default.LanguageId = languageId;
 			Settings.Default.Save();

@@ -1020,15 +1020,15 @@ namespace Brarivik.ServiceTool
                     // text; for any other language, the language-7 text is turned back into the
                     // English keys. The Replace calls work on substrings, so a key that appears
                     // inside other text is replaced too.
-                    if (_ipatHelpers._languageId == 7)
+                    if (_ipatHelpers._languageId == (int)LanguageIds.German)
                     {
                         // Set MHzContext strings to English language
-                        item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, 7));
+                        item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, (int)LanguageIds.German));
                     }
                     else
                     {
                         // Set MhzContext Strings to the current ipatHelpers
-                        item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, 7), key);
+                        item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, (int)LanguageIds.German), key);
                     }
                 }
             }
@@ -1042,15 +1042,15 @@ namespace Brarivik.ServiceTool
                 keys.Add("supported");
                 foreach (var key in keys)
                 {
-                    if (_ipatHelpers._languageId == 7)
+                    if (_ipatHelpers._languageId == (int)LanguageIds.German)
                     {
                         // Set Strings to English language
-                        item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, 7));
+                        item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, (int)LanguageIds.German));
                     }
                     else
                     {
                         // Set MhzContext Strings to the current ipatHelpers
-                        item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, 7), key);
+                        item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, (int)LanguageIds.German), key);
                     }
                 }
             }

@@ -224,7 +224,7 @@ namespace Brarivik.ServiceTool
 		{
 			this.InitializeListView();
 			// Language id 7 selects German; any other id selects English.
-			bool flag = this._ipatHelpers._languageId == 7;
+			bool flag = this._ipatHelpers._languageId == (int)LanguageIds.German;
 			if (flag)
 			{
 				this.ButGermanClick();
