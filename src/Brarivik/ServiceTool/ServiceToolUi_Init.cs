@@ -78,25 +78,21 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		private void CheckWinPcapInstalled()
 		{
-			bool isWinPcapInstalledCmd = this._dcpCommunication.IsWinPcapInstalledCmd;
-			if (!isWinPcapInstalledCmd)
+			if (!this._dcpCommunication.IsWinPcapInstalledCmd)
 			{
-				int checkWinPcap = Settings.Default.CheckWinPcap;
-				if (checkWinPcap != 0)
+				if (Settings.Default.CheckWinPcap != 0)
 				{
 					DialogResult dialogResult = MessageBox.Show(this._ipatHelpers.GetTranslation("ObriTo requires the component \"WinPcap\" to find devices via the DCP protocol (Profinet). This component is currently not installed. Do you want to install \"WinPcap\" now?"), this._ipatHelpers.GetTranslation("WinPcap is not installed"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-					bool flag = dialogResult == DialogResult.Yes;
-					if (flag)
+					if (dialogResult == DialogResult.Yes)
 					{
 						FileInfo fileInfo = new FileInfo(Assembly.GetExecutingAssembly().Location);
 						DirectoryInfo directoryInfo = new DirectoryInfo(fileInfo.DirectoryName);
 						FileInfo[] files = directoryInfo.GetFiles("WinPcap*.exe");
 						// The installer runs only when exactly one file matches WinPcap*.exe; zero
 						// or several matches install nothing.
-						bool flag2 = files.Length == 1;
-						if (flag2)
+						if (files.Length == 1)
 						{
-							Process installerProcess = Process.Start(files.First<FileInfo>().FullName);
+							Process installerProcess = Process.Start(files.First().FullName);
 							if (installerProcess != null)
 							{
 								// Waits for the installer to finish, which blocks the UI thread
@@ -107,8 +103,7 @@ namespace Brarivik.ServiceTool
 					}
 					// The value -1 means ask once: after this prompt the setting becomes 0 and the
 					// menu check is cleared, so the prompt does not appear again.
-					bool flag3 = Settings.Default.CheckWinPcap == -1;
-					if (flag3)
+					if (Settings.Default.CheckWinPcap == -1)
 					{
 						Settings.Default.CheckWinPcap = 0;
 						Settings.Default.Save();
@@ -123,25 +118,22 @@ namespace Brarivik.ServiceTool
 			this.toolStripMenuItem_Columns.DropDownItems.Clear();
 			// This subscribes again on every call, so repeated calls add duplicate Closing
 			// handlers.
-			this.toolStripMenuItem_Columns.DropDown.Closing += new ToolStripDropDownClosingEventHandler(this.DropDown_Closing);
+			this.toolStripMenuItem_Columns.DropDown.Closing += this.DropDown_Closing;
 			// HiddenColumns holds comma-separated column indexes, e.g. "2,5" hides the third and
 			// sixth columns.
-			List<string> list = Settings.Default.HiddenColumns.Split(new char[]
-			{
-				','
-			}).ToList<string>();
-			int num = 0;
+			List<string> hiddenColumns = Settings.Default.HiddenColumns.Split(',').ToList();
+			int columnIndex = 0;
 			foreach (ColumnHeader columnHeader in this._listView.Columns.OfType<ColumnHeader>())
 			{
 				ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(columnHeader.Text)
 				{
 					Tag = columnHeader,
-					Checked = !list.Contains(num.ToString()),
+					Checked = !hiddenColumns.Contains(columnIndex.ToString()),
 					CheckOnClick = true
 				};
-				toolStripMenuItem.Click += new EventHandler(this.Item_Click);
+				toolStripMenuItem.Click += this.Item_Click;
 				this.toolStripMenuItem_Columns.DropDownItems.Add(toolStripMenuItem);
-				num++;
+				columnIndex++;
 			}
 		}
 
@@ -159,17 +151,17 @@ namespace Brarivik.ServiceTool
 				{
 					// The column index is found by header text, so two columns with the same text
 					// resolve to the first one.
-					int num = Array.FindIndex(this._listView.Columns.OfType<ColumnHeader>().ToArray<ColumnHeader>(), (ColumnHeader x) => x.Text.Equals(header.Text));
+					int columnIndex = Array.FindIndex(this._listView.Columns.OfType<ColumnHeader>().ToArray(), x => x.Text.Equals(header.Text));
 					if (menu.Checked)
 					{
-						this._listView.AutoResizeColumn(num, ColumnHeaderAutoResizeStyle.ColumnContent);
+						this._listView.AutoResizeColumn(columnIndex, ColumnHeaderAutoResizeStyle.ColumnContent);
 						// After auto-sizing, 10 pixels are added with a minimum width of 50.
 						header.Width = Math.Max(50, header.Width + 10);
-						this.RemoveHiddenColumnSetting(num);
+						this.RemoveHiddenColumnSetting(columnIndex);
 					}
 					else
 					{
-						this.AddHiddenColumnSetting(num);
+						this.AddHiddenColumnSetting(columnIndex);
 						header.Width = 0;
 					}
 				}
@@ -178,31 +170,23 @@ namespace Brarivik.ServiceTool
 
 		private void AddHiddenColumnSetting(int column)
 		{
-			List<string> list = Settings.Default.HiddenColumns.Split(new char[]
-			{
-				','
-			}).ToList<string>();
+			List<string> hiddenColumns = Settings.Default.HiddenColumns.Split(',').ToList();
 			// Duplicates are not added, so each index is stored at most once.
-			bool flag = list.Any((string x) => x.Equals(column.ToString()));
-			if (!flag)
+			if (!hiddenColumns.Any(x => x.Equals(column.ToString())))
 			{
-				list.Add(column.ToString());
-				Settings.Default.HiddenColumns = string.Join(",", list);
+				hiddenColumns.Add(column.ToString());
+				Settings.Default.HiddenColumns = string.Join(",", hiddenColumns);
 				Settings.Default.Save();
 			}
 		}
 
 		private void RemoveHiddenColumnSetting(int column)
 		{
-			List<string> list = Settings.Default.HiddenColumns.Split(new char[]
+			List<string> hiddenColumns = Settings.Default.HiddenColumns.Split(',').ToList();
+			if (hiddenColumns.Any(x => x.Equals(column.ToString())))
 			{
-				','
-			}).ToList<string>();
-			bool flag = !list.Any((string x) => x.Equals(column.ToString()));
-			if (!flag)
-			{
-				list.Remove(column.ToString());
-				Settings.Default.HiddenColumns = string.Join(",", list);
+				hiddenColumns.Remove(column.ToString());
+				Settings.Default.HiddenColumns = string.Join(",", hiddenColumns);
 				Settings.Default.Save();
 			}
 		}
@@ -213,8 +197,7 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		private void DropDown_Closing(object sender, ToolStripDropDownClosingEventArgs e)
 		{
-			bool flag = e.CloseReason == ToolStripDropDownCloseReason.ItemClicked;
-			if (flag)
+			if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
 			{
 				e.Cancel = true;
 			}
@@ -224,8 +207,7 @@ namespace Brarivik.ServiceTool
 		{
 			this.InitializeListView();
 			// Language id 7 selects German; any other id selects English.
-			bool flag = this._ipatHelpers._languageId == (int)LanguageIds.German;
-			if (flag)
+			if (this._ipatHelpers._languageId == (int)LanguageIds.German)
 			{
 				this.ButGermanClick();
 			}
@@ -246,8 +228,7 @@ namespace Brarivik.ServiceTool
 		private void StartAutoScan()
 		{
 			// An auto scan runs only when enabled at startup and no scan is already running.
-			bool flag = this._autoScanAfterStartup && !this._isScanning;
-			if (flag)
+			if (this._autoScanAfterStartup && !this._isScanning)
 			{
 				this._autoScanRunning = true;
 				this.SearchForDevices();
@@ -260,8 +241,7 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		private void SetTextOfToolStripStatusLabel(string text, Color colorOfText, bool autoSize = true, int width = 270)
 		{
-			bool invokeRequired = base.InvokeRequired;
-			if (invokeRequired)
+			if (base.InvokeRequired)
 			{
 				base.Invoke(new MethodInvoker(delegate
 				{
@@ -271,8 +251,7 @@ namespace Brarivik.ServiceTool
 			else
 			{
 				this.ToolStripStatusLabel_Status.AutoSize = autoSize;
-				bool flag = !autoSize;
-				if (flag)
+				if (!autoSize)
 				{
 					this.ToolStripStatusLabel_Status.Width = width;
 				}
@@ -283,8 +262,7 @@ namespace Brarivik.ServiceTool
 
 		private void UpdateStatusLabel()
 		{
-			bool invokeRequired = base.InvokeRequired;
-			if (invokeRequired)
+			if (base.InvokeRequired)
 			{
 				base.Invoke(new MethodInvoker(this.UpdateStatusLabel));
 			}
@@ -292,16 +270,13 @@ namespace Brarivik.ServiceTool
 			{
 				// While the network card warning is showing, the device count does not overwrite
 				// it.
-				bool flag = !this._winPcapWarningActive;
-				if (flag)
+				if (!this._winPcapWarningActive)
 				{
 					string text;
-					bool flag2 = this._listView.Items.Count > 0;
-					if (flag2)
+					if (this._listView.Items.Count > 0)
 					{
 						text = this._ipatHelpers.GetTranslation("Found ") + this._listView.Items.Count;
-						bool flag3 = this._listView.Items.Count == 1;
-						if (flag3)
+						if (this._listView.Items.Count == 1)
 						{
 							text += this._ipatHelpers.GetTranslation(" Device.");
 						}
@@ -325,29 +300,26 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		private void AdjustIpatWindowWidth(bool growthOnly = false)
 		{
-			int num = 40;
+			int toolbarWidth = 40;
 			foreach (ToolStripItem toolStripItem in this.toolStripMenu.Items)
 			{
 				// Items marked "OnlyShowInExpertMode" are counted in expert mode even when hidden
 				// and disabled.
-				bool flag = toolStripItem.Enabled || toolStripItem.Visible || ((string)toolStripItem.Tag == "OnlyShowInExpertMode" && this._expertMode);
-				if (flag)
+				if (toolStripItem.Enabled || toolStripItem.Visible || ((string)toolStripItem.Tag == "OnlyShowInExpertMode" && this._expertMode))
 				{
-					num += toolStripItem.Width;
+					toolbarWidth += toolStripItem.Width;
 				}
 			}
-			int num2 = Math.Max(this.WidthOfAllListViewColumns(this._listView) + 50, num);
-			bool flag2 = !growthOnly || num2 > base.Width;
-			if (flag2)
+			int newWidth = Math.Max(this.WidthOfAllListViewColumns(this._listView) + 50, toolbarWidth);
+			if (!growthOnly || newWidth > base.Width)
 			{
-				base.Width = num2;
+				base.Width = newWidth;
 			}
 		}
 
 		private void ReportDcpStatusCallback(List<DcpStatus> errorMessagesList)
 		{
-			bool invokeRequired = base.InvokeRequired;
-			if (invokeRequired)
+			if (base.InvokeRequired)
 			{
 				base.Invoke(new MethodInvoker(delegate
 				{
@@ -357,25 +329,23 @@ namespace Brarivik.ServiceTool
 			}
 			// Only entries with severity Error go into the message box; the card-opening failures
 			// below go to the status label.
-			IEnumerable<string> source = from x in errorMessagesList
+			IEnumerable<string> errorMessages = from x in errorMessagesList
 			where x.Severity == StatusSeverity.Error
 			select x.Message;
-			string text = string.Join(Environment.NewLine, source);
-			bool flag = !string.IsNullOrEmpty(text);
-			if (flag)
+			string errorText = string.Join(Environment.NewLine, errorMessages);
+			if (!string.IsNullOrEmpty(errorText))
 			{
-				this.ShowMessageBox(text, MessageBoxIcon.Hand);
+				this.ShowMessageBox(errorText, MessageBoxIcon.Hand);
 			}
-			List<string> list = (from x in errorMessagesList
+			List<string> failedCards = (from x in errorMessagesList
 			where x.Id == "OpeningNetworkCardFailed"
-			select x.Message).ToList<string>();
-			string text2 = string.Format("{0} {1}", this._ipatHelpers.GetTranslation("Opening network card(s) failed:"), string.Join(", ", list));
-			bool flag2 = list.Any<string>();
-			if (flag2)
+			select x.Message).ToList();
+			string statusText = string.Format("{0} {1}", this._ipatHelpers.GetTranslation("Opening network card(s) failed:"), string.Join(", ", failedCards));
+			if (failedCards.Any())
 			{
 				// This flag keeps later status updates from replacing the card failure message.
 				this._winPcapWarningActive = true;
-				this.SetTextOfToolStripStatusLabel(text2, Color.Black, true, 270);
+				this.SetTextOfToolStripStatusLabel(statusText, Color.Black, true, 270);
 			}
 		}
 	}
