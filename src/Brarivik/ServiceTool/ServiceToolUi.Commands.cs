@@ -73,8 +73,7 @@ namespace Brarivik.ServiceTool
 				IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(this._macOfSelectedDevice, true, false);
 				ArgeeCommunication argeeCommunication = this._argeeCommunicationManager.ArgeeCommunications[networkAdapterIp_ForSelectedDevice];
 				IPAddress targetIp = this._ipatDeviceManager.GetIpAddress(this._macOfSelectedDevice, true, false);
-				ArgeeCommunication.TryIsLoginValidResult tryIsLoginValidResult = ArgeeCommunication.TryIsLoginValidResult.NotSet;
-				argeeCommunication.TryIsLoginValid(this._macOfSelectedDevice, targetIp, out tryIsLoginValidResult);
+				argeeCommunication.TryIsLoginValid(this._macOfSelectedDevice, targetIp, out ArgeeCommunication.TryIsLoginValidResult tryIsLoginValidResult);
 				ServiceToolUi.log.Debug("IsLoginValid = " + tryIsLoginValidResult);
 				this.ShowMessageBox("IsLoginValid = " + tryIsLoginValidResult, MessageBoxIcon.Hand);
 			}
@@ -86,19 +85,19 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		private void LogIntoDevice()
 		{
-			if (!(this._macOfSelectedDevice == null))
+			if (this._macOfSelectedDevice != null)
 			{
 				IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(this._macOfSelectedDevice, true, false);
 				ArgeeCommunication argeeCommunication = this._argeeCommunicationManager.ArgeeCommunications[networkAdapterIp_ForSelectedDevice];
 				IPAddress targetIp = this._ipatDeviceManager.GetIpAddress(this._macOfSelectedDevice, true, false);
 				// The handler is attached only for the duration of this login so that password
 				// prompts from other operations do not reach this dialog.
-				argeeCommunication.NeedPasswordForArgeeDeviceEventHandler += new NeedPasswordForArgeeDeviceEventDelegate(this.AskForPassword);
+				argeeCommunication.NeedPasswordForArgeeDeviceEventHandler += this.AskForPassword;
 				// The last argument is passed as 3 to TryToLogIn.
 				ArgeeCommunication.TryToLoginResult result = argeeCommunication.TryToLogIn(this._macOfSelectedDevice, targetIp, 3);
 				// Detaching must mirror the attach above; skipping it would add another
 				// AskForPassword subscription on every login.
-				argeeCommunication.NeedPasswordForArgeeDeviceEventHandler -= new NeedPasswordForArgeeDeviceEventDelegate(this.AskForPassword);
+				argeeCommunication.NeedPasswordForArgeeDeviceEventHandler -= this.AskForPassword;
 				this.ShowMessageBox(result.ToString(), MessageBoxIcon.Hand);
 			}
 		}
@@ -207,8 +206,7 @@ namespace Brarivik.ServiceTool
 					string ipConfigurationChangeWarning = this._ipatDeviceManager.GetIpConfigurationChangeWarning(this._macOfSelectedDevice);
 					// A device-specific warning may be shown first; the dialog opens only if the
 					// warning box is accepted.
-					bool flag = this.CheckAndShowWarningMessageBox(ipConfigurationChangeWarning);
-					if (flag)
+					if (this.CheckAndShowWarningMessageBox(ipConfigurationChangeWarning))
 					{
 						this.CheckButtons();
 						bool editIpPossible = this.IsEditIpPossible();
@@ -217,16 +215,13 @@ namespace Brarivik.ServiceTool
 						this._editForm.InitEditForm(this.GetIpConfigurationsOfSelectedDevices(), this._ipatDeviceManager.GetAllIpAddresses(), this._ipatDeviceManager.GetAllSubNetMasks(), this._ipatDeviceManager.GetAllGatewayAddresses(), this._ipatDeviceManager.GetAllNames(), editIpPossible);
 						this._editForm.StartPosition = FormStartPosition.CenterParent;
 						DialogResult dialogResult = this._editForm.ShowDialog(this);
-						bool flag2 = dialogResult != DialogResult.OK;
-						if (!flag2)
+						if (dialogResult == DialogResult.OK)
 						{
-							bool isIpConfigurationChanged = this._editForm.IsIpConfigurationChanged;
-							if (isIpConfigurationChanged)
+							if (this._editForm.IsIpConfigurationChanged)
 							{
 								foreach (IpConfigurationDevice ipConfigurationDevice in this._editForm.ChangedIpConfigurationList)
 								{
-									bool permanentChangeSelected = this._editForm.PermanentChangeSelected;
-									this.SetIpConfiguration(ipConfigurationDevice.Identifier, ipConfigurationDevice.MacAddress, ipConfigurationDevice.IpAddress, ipConfigurationDevice.SubNetMask, ipConfigurationDevice.Gateway, permanentChangeSelected);
+									this.SetIpConfiguration(ipConfigurationDevice.Identifier, ipConfigurationDevice.MacAddress, ipConfigurationDevice.IpAddress, ipConfigurationDevice.SubNetMask, ipConfigurationDevice.Gateway, this._editForm.PermanentChangeSelected);
 									// A 100 ms pause separates consecutive configuration changes
 									// so that devices are not sent changes back to back.
 									Thread.Sleep(100);
@@ -234,24 +229,19 @@ namespace Brarivik.ServiceTool
 								this.UpdateAllListViewItems();
 								this.SortListView();
 							}
-							bool isNameChanged = this._editForm.IsNameChanged;
-							if (isNameChanged)
+							if (this._editForm.IsNameChanged)
 							{
 								// The name is stored locally only when the DCP SetName call
 								// reports success; non-DCP devices never get a name change here.
-								bool flag3 = false;
-								bool isDcpDevice = this._ipatDeviceManager.GetIsDcpDevice(this._macOfSelectedDevice);
-								bool flag4 = isDcpDevice;
-								if (flag4)
+								bool nameSet = false;
+								if (this._ipatDeviceManager.GetIsDcpDevice(this._macOfSelectedDevice))
 								{
-									bool flag5 = this._editForm.NewName != null;
-									if (flag5)
+									if (this._editForm.NewName != null)
 									{
-										flag3 = this._dcpCommunication.SetName(this._ipatDeviceManager.GetNetworkAdapterIp(this._macOfSelectedDevice, false, true), this._macOfSelectedDevice, this._editForm.NewName, true);
+										nameSet = this._dcpCommunication.SetName(this._ipatDeviceManager.GetNetworkAdapterIp(this._macOfSelectedDevice, false, true), this._macOfSelectedDevice, this._editForm.NewName, true);
 									}
 								}
-								bool flag6 = flag3;
-								if (flag6)
+								if (nameSet)
 								{
 									// Adding an entry with the same MAC as identifier passes the
 									// new name to the device manager, with IsDcpDevice set to
@@ -266,8 +256,7 @@ namespace Brarivik.ServiceTool
 									this._ipatDeviceManager.Add(newDevice);
 									// The list is re-sorted only when sorting by the name column,
 									// since only the name changed.
-									bool flag7 = this._listViewColumnSorter.SortColumn == this._columns["name"].Id;
-									if (flag7)
+									if (this._listViewColumnSorter.SortColumn == this._columns["name"].Id)
 									{
 										this._listView.Sort();
 									}
@@ -286,60 +275,53 @@ namespace Brarivik.ServiceTool
 		public bool SendWink()
 		{
 			bool result = false;
-			List<PhysicalAddress> list = new List<PhysicalAddress>();
+			List<PhysicalAddress> macAddressesOfFailedWinks = new List<PhysicalAddress>();
 			List<PhysicalAddress> macAddressesOfSelectedDevicesNotAnswering = this.MacAddressesOfSelectedDevicesNotAnswering;
-			foreach (PhysicalAddress current in this._macListOfSelectedDevices)
+			foreach (PhysicalAddress macAddress in this._macListOfSelectedDevices)
 			{
-				bool isIbtpDevice = this._ipatDeviceManager.GetIsIbtpDevice(current);
-				if (isIbtpDevice)
+				if (this._ipatDeviceManager.GetIsIbtpDevice(macAddress))
 				{
-					IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(current);
-					IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(current, true, false);
+					IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(macAddress);
+					IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(macAddress, true, false);
 					// IBTP winks are skipped for devices in the not-answering list, and their
 					// success is not checked, unlike DCP.
-					bool flag = !macAddressesOfSelectedDevicesNotAnswering.Contains(current);
-					if (flag)
+					if (!macAddressesOfSelectedDevicesNotAnswering.Contains(macAddress))
 					{
-						this._ibtpCommunicationManager.IbtpCommunications[networkAdapterIp_ForSelectedDevice].Wink(current, ipAddress);
+						this._ibtpCommunicationManager.IbtpCommunications[networkAdapterIp_ForSelectedDevice].Wink(macAddress, ipAddress);
 						result = true;
 					}
 				}
 				else
 				{
-					bool isDcpDevice = this._ipatDeviceManager.GetIsDcpDevice(current);
-					bool flag2 = isDcpDevice;
-					if (flag2)
+					if (this._ipatDeviceManager.GetIsDcpDevice(macAddress))
 					{
-						bool flag3 = !this._dcpCommunication.Wink(this._ipatDeviceManager.GetNetworkAdapterIp(current, false, true), current);
-						if (flag3)
+						if (!this._dcpCommunication.Wink(this._ipatDeviceManager.GetNetworkAdapterIp(macAddress, false, true), macAddress))
 						{
-							list.Add(current);
+							macAddressesOfFailedWinks.Add(macAddress);
 						}
 						else
 						{
 							result = true;
 						}
-						ServiceToolUi.log.Debug("Send wink command via DCP to" + current);
+						ServiceToolUi.log.Debug("Send wink command via DCP to" + macAddress);
 					}
 				}
 			}
 			// On any DCP failure the wink timer and button are turned off so that repeated winks
 			// stop, and failed devices are listed.
-			bool flag4 = list.Count > 0;
-			if (flag4)
+			if (macAddressesOfFailedWinks.Count > 0)
 			{
 				this.TimerWink.Enabled = false;
 				this.ButtonWink.Checked = false;
 				this.SetWinkIcon(false);
 				StringBuilder stringBuilder = new StringBuilder();
 				stringBuilder.AppendLine(this._ipatHelpers.GetTranslation("Wink failed for the following device(s):"));
-				stringBuilder.AppendLine(this.ReturnNumberedListOfDevicesWithMacAndIp(list));
+				stringBuilder.AppendLine(this.ReturnNumberedListOfDevicesWithMacAndIp(macAddressesOfFailedWinks));
 				this.ShowMessageBox(stringBuilder.ToString(), MessageBoxIcon.Hand);
 			}
 			// Devices not answering also stop the wink cycle, even if other devices winked
 			// successfully.
-			bool flag5 = macAddressesOfSelectedDevicesNotAnswering.Count > 0;
-			if (flag5)
+			if (macAddressesOfSelectedDevicesNotAnswering.Count > 0)
 			{
 				this.TimerWink.Enabled = false;
 				this.ButtonWink.Checked = false;
@@ -367,41 +349,37 @@ namespace Brarivik.ServiceTool
 				22
 			};
 			ibtpFrame.Cmd = 13;
-			List<PhysicalAddress> list = new List<PhysicalAddress>();
-			foreach (PhysicalAddress current in this._macListOfSelectedDevices)
+			List<PhysicalAddress> masterMacAddresses = new List<PhysicalAddress>();
+			foreach (PhysicalAddress macAddress in this._macListOfSelectedDevices)
 			{
-				bool isBeepMasterDevice = this._ipatDeviceManager.GetIsBeepMasterDevice(current);
-				if (isBeepMasterDevice)
+				if (this._ipatDeviceManager.GetIsBeepMasterDevice(macAddress))
 				{
-					list.Add(current);
+					masterMacAddresses.Add(macAddress);
 				}
 				else
 				{
-					bool isBeepSlaveDevice = this._ipatDeviceManager.GetIsBeepSlaveDevice(current);
-					if (isBeepSlaveDevice)
+					if (this._ipatDeviceManager.GetIsBeepSlaveDevice(macAddress))
 					{
 						// A selected slave is represented by its master, so the frame goes to the
 						// master device.
-						list.Add(this._ipatDeviceManager.GetBeepMasterMacAddressFromSlave(current));
+						masterMacAddresses.Add(this._ipatDeviceManager.GetBeepMasterMacAddressFromSlave(macAddress));
 					}
 				}
 			}
 			// Several slaves of the same master collapse to one entry, so each master gets only
 			// one frame.
-			list = list.Distinct<PhysicalAddress>().ToList<PhysicalAddress>();
-			foreach (PhysicalAddress current2 in list)
+			masterMacAddresses = masterMacAddresses.Distinct().ToList();
+			foreach (PhysicalAddress masterMacAddress in masterMacAddresses)
 			{
-				bool isBeepDevice = this._ipatDeviceManager.GetIsBeepDevice(current2);
-				if (isBeepDevice)
+				if (this._ipatDeviceManager.GetIsBeepDevice(masterMacAddress))
 				{
-					IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(current2);
-					IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(current2, true, false);
-					bool flag = !macAddressesOfSelectedDevicesNotAnswering.Contains(current2);
-					if (flag)
+					IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(masterMacAddress);
+					IPAddress networkAdapterIp_ForSelectedDevice = this._ipatDeviceManager.GetNetworkAdapterIp(masterMacAddress, true, false);
+					if (!macAddressesOfSelectedDevicesNotAnswering.Contains(masterMacAddress))
 					{
 						// The same frame object is reused; only its Mac field is overwritten for
 						// each master before conversion.
-						ibtpFrame.Mac = current2.GetAddressBytes();
+						ibtpFrame.Mac = masterMacAddress.GetAddressBytes();
 						IbtpFrameConverter ibtpFrameConverter = new IbtpFrameConverter();
 						byte[] data = ibtpFrameConverter.ConvertIbtpFrameToByteArray(ibtpFrame);
 						this._ibtpCommunicationManager.IbtpCommunications[networkAdapterIp_ForSelectedDevice].SendDataViaUdp(data, ipAddress);
@@ -423,10 +401,9 @@ namespace Brarivik.ServiceTool
 			this._argeeScanScheduler.StopProcessing();
 			this._beepScanScheduler.StopProcessing();
 			this._ibtpScanScheduler.StopProcessing();
-			bool flag = this._dhcpServer != null;
-			if (flag)
+			if (this._dhcpServer != null)
 			{
-				this._dhcpServer.FoundNewDhcpDeviceEventHandler -= new Brarivik.Protocols.Dhcp.Server.FoundNewDhcpDeviceEventDelegate(this.FoundNewDhcpDevice);
+				this._dhcpServer.FoundNewDhcpDeviceEventHandler -= this.FoundNewDhcpDevice;
 				this._dhcpServer.Stop();
 			}
 			this.ScanningFinished(false);
@@ -441,10 +418,9 @@ namespace Brarivik.ServiceTool
 		private bool IsMusterkennzeichnungNecessary()
 		{
 			bool result = false;
-			string text = "EEC6534D-C438-4826-A473-BCB39EF6F911";
-			string text2 = Convert.ToString(Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Brarivik\\Products\\" + text, "Release", ""));
-			bool flag = text2 != "RELEASE";
-			if (flag)
+			string productGuid = "EEC6534D-C438-4826-A473-BCB39EF6F911";
+			string release = Convert.ToString(Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Brarivik\\Products\\" + productGuid, "Release", ""));
+			if (release != "RELEASE")
 			{
 				result = true;
 			}
@@ -457,18 +433,15 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		public void ButtonDhcpClick()
 		{
-			bool flag = !this._isDhcpServerActive;
-			if (flag)
+			if (!this._isDhcpServerActive)
 			{
 				this._dhcpForm.StartPosition = FormStartPosition.CenterParent;
 				this._dhcpForm.ShowInTaskbar = false;
 				DialogResult dialogResult = this._dhcpForm.ShowDialog(this);
-				bool flag2 = dialogResult == DialogResult.OK && this._dhcpForm.StartDhcpServer;
-				if (flag2)
+				if (dialogResult == DialogResult.OK && this._dhcpForm.StartDhcpServer)
 				{
 					// Another DHCP server only causes a warning; the start still goes ahead.
-					bool flag3 = this._dhcpServer.IsAnotherDhcpServerPresent(IPAddress.Parse(this._dhcpForm.GetSelectedNetworkAdapterIp()));
-					if (flag3)
+					if (this._dhcpServer.IsAnotherDhcpServerPresent(IPAddress.Parse(this._dhcpForm.GetSelectedNetworkAdapterIp())))
 					{
 						this.ShowErrorMessages(this, new ErrorMessagesEventArgs(new List<string>
 						{
@@ -478,8 +451,7 @@ namespace Brarivik.ServiceTool
 					// Stopping first releases any earlier instance before Start binds ports 67 and
 					// 68 again.
 					this._dhcpServer.Stop();
-					bool flag4 = this._dhcpServer.Start(this._dhcpForm.GetSelectedNetworkAdapterIp(), this._dhcpForm.LeaseTime);
-					if (flag4)
+					if (this._dhcpServer.Start(this._dhcpForm.GetSelectedNetworkAdapterIp(), this._dhcpForm.LeaseTime))
 					{
 						this._isDhcpServerActive = true;
 						this.SetTextOfToolStripStatusLabel(this._ipatHelpers.GetTranslation("Wait for devices to be found via DHCP. Then select device and assign IP address with \"Change (F2)\"."), Color.Red, true, 270);
@@ -513,76 +485,68 @@ namespace Brarivik.ServiceTool
 		public void ButtonLegacyFactoryResetClick()
 		{
 			string legacyFactoryResetWarning = this._ipatDeviceManager.GetLegacyFactoryResetWarning(this._macOfSelectedDevice);
-			bool flag = this.CheckAndShowWarningMessageBox(legacyFactoryResetWarning);
-			if (flag)
+			if (this.CheckAndShowWarningMessageBox(legacyFactoryResetWarning))
 			{
 				DialogResult dialogResult = this.ShowMessageBoxWithYesNoQuestion(this._ipatHelpers.GetTranslation("Reset the device to factory settings?"));
-				bool flag2 = dialogResult == DialogResult.Yes;
-				if (flag2)
+				if (dialogResult == DialogResult.Yes)
 				{
 					// BeginUpdate and EndUpdate wrap all device updates so the list redraws once
 					// instead of once per device.
 					this._listView.BeginUpdate();
-					foreach (PhysicalAddress current in this._macListOfSelectedDevices)
+					foreach (PhysicalAddress macAddress in this._macListOfSelectedDevices)
 					{
-						bool flag3 = false;
-						IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(current);
+						bool resetSent = false;
+						IPAddress ipAddress = this._ipatDeviceManager.GetIpAddress(macAddress);
 						// With availability checks on, devices that do not support the legacy
 						// reset are skipped and keep their list entry.
-						bool flag4 = this._checkFunctionAvailability && !this._ipatDeviceManager.GetSupportsLegacyFactoryReset(current);
-						if (!flag4)
+						if (!this._checkFunctionAvailability || this._ipatDeviceManager.GetSupportsLegacyFactoryReset(macAddress))
 						{
-							bool isDcpDevice = this._ipatDeviceManager.GetIsDcpDevice(current);
-							if (isDcpDevice)
+							if (this._ipatDeviceManager.GetIsDcpDevice(macAddress))
 							{
-								flag3 = this._dcpCommunication.FactoryReset(this._ipatDeviceManager.GetNetworkAdapterIp(current, false, true), current);
-								ServiceToolUi.log.Debug("Send factory reset via DCP to" + current);
+								resetSent = this._dcpCommunication.FactoryReset(this._ipatDeviceManager.GetNetworkAdapterIp(macAddress, false, true), macAddress);
+								ServiceToolUi.log.Debug("Send factory reset via DCP to" + macAddress);
 							}
 							else
 							{
-								bool isIbtpDevice = this._ipatDeviceManager.GetIsIbtpDevice(current);
-								if (isIbtpDevice)
+								if (this._ipatDeviceManager.GetIsIbtpDevice(macAddress))
 								{
-									this._ibtpCommunicationManager.IbtpCommunications[this._ipatDeviceManager.GetNetworkAdapterIp(current, true, false)].LegacyFactoryReset(current, ipAddress);
-									ServiceToolUi.log.Debug("Send factory reset via IBTP to" + current);
+									this._ibtpCommunicationManager.IbtpCommunications[this._ipatDeviceManager.GetNetworkAdapterIp(macAddress, true, false)].LegacyFactoryReset(macAddress, ipAddress);
+									ServiceToolUi.log.Debug("Send factory reset via IBTP to" + macAddress);
 									// IBTP resets count as successful without any reply from the
 									// device.
-									flag3 = true;
+									resetSent = true;
 								}
 							}
 						}
-						bool flag5 = flag3;
-						if (flag5)
+						if (resetSent)
 						{
-							IPAddress ipAddress2 = IPAddress.Parse("0.0.0.0");
-							IPAddress ipAddress3;
+							IPAddress resetIpAddress;
 							IPAddress subNetMask;
-							bool isDcpDevice2 = this._ipatDeviceManager.GetIsDcpDevice(current);
-							if (isDcpDevice2)
+							bool isDcpDevice = this._ipatDeviceManager.GetIsDcpDevice(macAddress);
+							if (isDcpDevice)
 							{
-								ipAddress3 = IPAddress.Parse("0.0.0.0");
+								resetIpAddress = IPAddress.Parse("0.0.0.0");
 								subNetMask = IPAddress.Parse("0.0.0.0");
 							}
 							else
 							{
-								ipAddress3 = IPAddress.Parse("192.168.1.254");
+								resetIpAddress = IPAddress.Parse("192.168.1.254");
 								subNetMask = IPAddress.Parse("255.255.255.0");
 							}
-							int? mode = this._ipatDeviceManager.GetMode(current);
-							bool flag6 = mode.HasValue && mode.Value >= 1 && mode.Value <= 254;
-							if (flag6)
+							int? mode = this._ipatDeviceManager.GetMode(macAddress);
+							if (mode.HasValue && mode.Value >= 1 && mode.Value <= 254)
 							{
-								ipAddress3 = IPAddress.Parse("192.168.1." + ipAddress.GetAddressBytes()[3]);
+								resetIpAddress = IPAddress.Parse("192.168.1." + ipAddress.GetAddressBytes()[3]);
 							}
 							IpatDevice newDevice = new IpatDevice
 							{
-								Identifier = current,
-								MacAddress = current,
+								Identifier = macAddress,
+								MacAddress = macAddress,
 								Name = "",
-								IpAddress = ipAddress3,
+								IpAddress = resetIpAddress,
 								SubNetMask = subNetMask,
-								NetworkAdapterIp = ipAddress2,
-								IsDcpDevice = isDcpDevice2
+								NetworkAdapterIp = IPAddress.Parse("0.0.0.0"),
+								IsDcpDevice = isDcpDevice
 							};
 							this._ipatDeviceManager.Add(newDevice);
 						}
@@ -598,15 +562,13 @@ namespace Brarivik.ServiceTool
 		/// </summary>
 		public void ListViewDoubleClick()
 		{
-			bool flag = !string.IsNullOrEmpty(this._webserverIpAddressString);
-			if (flag)
+			if (!string.IsNullOrEmpty(this._webserverIpAddressString))
 			{
 				this.TryToLaunchWebserver(this._webserverIpAddressString, this._macOfSelectedDevice);
 			}
 			else
 			{
-				bool enabled = this.ButtonEdit.Enabled;
-				if (enabled)
+				if (this.ButtonEdit.Enabled)
 				{
 					this.ShowEditForm();
 				}
@@ -615,9 +577,7 @@ namespace Brarivik.ServiceTool
 
 		private void TryToLaunchWebserver(string deviceIpAddressString, PhysicalAddress macOfDevice)
 		{
-			bool hasIpConflict = this._ipatDeviceManager.GetHasIpConflict(macOfDevice);
-			bool flag = hasIpConflict;
-			if (flag)
+			if (this._ipatDeviceManager.GetHasIpConflict(macOfDevice))
 			{
 				MessageBox.Show(this._ipatHelpers.GetTranslation("The website of the device cannot be opened. Current device has an IP conflict!"), this._ipatHelpers.GetTranslation("IP conflict"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
@@ -625,8 +585,7 @@ namespace Brarivik.ServiceTool
 			{
 				// The device is pinged first so that an unreachable device gets a dialog instead
 				// of a browser error.
-				bool flag2 = !this.PingHost(deviceIpAddressString);
-				if (flag2)
+				if (!this.PingHost(deviceIpAddressString))
 				{
 					ServiceToolUi.log.Info("Ping to " + deviceIpAddressString + " failed.");
 					new DeviceNotReachableForm(this)
@@ -653,8 +612,7 @@ namespace Brarivik.ServiceTool
 			try
 			{
 				PingReply pingReply = ping.Send(nameOrAddress, 700);
-				bool flag = pingReply != null;
-				if (flag)
+				if (pingReply != null)
 				{
 					result = (pingReply.Status == IPStatus.Success);
 				}
