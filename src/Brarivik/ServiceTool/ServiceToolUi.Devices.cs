@@ -18,7 +18,6 @@ using Brarivik.Protocols.Ibtp;
 using Brarivik.Protocols.Mtxp.Scan;
 using Brarivik.Common.Logging.Log4Net;
 using Brarivik.Rfid.Hf.SetupTool;
-using ArgumentException = System.ArgumentException;
 
 
 namespace Brarivik.ServiceTool {
@@ -203,8 +202,7 @@ namespace Brarivik.ServiceTool {
                 var ipAddress = _ipatDeviceManager.GetIpAddress(macAddress);
                 var networkAdapterIp = _ipatDeviceManager.GetNetworkAdapterIp(macAddress, true, false);
                 var dtSendRequest = DateTime.Now;
-                // The 1 ms sleep keeps a message logged in the same clock tick as dtSendRequest
-                // from counting as an answer to this request.
+                // The request goes out at least 1 ms after dtSendRequest is taken.
                 Thread.Sleep(1);
                 // The request is sent to the broadcast address, so the device can be reached even
                 // when its IP is outside the adapter's subnet.
@@ -473,8 +471,7 @@ namespace Brarivik.ServiceTool {
             // Works on a copy, so changes to the selection while dialogs are open do not change
             // the set being processed.
             var macListOfSelectedDevices = CopyMacAddressList(_macListOfSelectedDevices);
-            var ipAddressesOfDevicesWithActiveProtocols = new List<IPAddress>();
-            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out ipAddressesOfDevicesWithActiveProtocols);
+            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out var ipAddressesOfDevicesWithActiveProtocols);
             // Devices that do not answer stop the whole batch before any PLC check or change is
             // made.
             var macAddressesOfDevicesNotAnswering = MacAddressesOfSelectedDevicesNotAnswering;
@@ -641,8 +638,7 @@ namespace Brarivik.ServiceTool {
 
         private void StartEipTool() {
             var macListOfSelectedDevices = CopyMacAddressList(_macListOfSelectedDevices);
-            var ipAddressesOfDevicesWithActiveProtocols = new List<IPAddress>();
-            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out ipAddressesOfDevicesWithActiveProtocols);
+            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out var ipAddressesOfDevicesWithActiveProtocols);
 
             var macAddressesOfDevicesNotAnswering = MacAddressesOfSelectedDevicesNotAnswering;
             if (macAddressesOfDevicesNotAnswering.Count > 0) {
@@ -658,13 +654,13 @@ namespace Brarivik.ServiceTool {
                         var ipAddressesOfDevices =
                             _macListOfSelectedDevices.Select(x => _ipatDeviceManager.GetIpAddress(x));
 
-                        var currentPclConnections = NoSelectedDeviceHasAnActivePlcConnection()
+                        var plcConnectionText = NoSelectedDeviceHasAnActivePlcConnection()
                             ? string.Empty
                             : _ipatHelpers.GetTranslation("Caution: There is an active connection to a PLC.");
 
                         Form eipToolUiForm = new EipToolUI(ipAddressesOfDevices.ToList(),
                                                                     language,
-                                                                    currentPclConnections);
+                                                                    plcConnectionText);
 
                         eipToolUiForm.ShowInTaskbar = false;
                         eipToolUiForm.FormBorderStyle = FormBorderStyle.SizableToolWindow;
@@ -692,8 +688,7 @@ namespace Brarivik.ServiceTool {
 
         private void ButtonNetworkReset() {
             var macListOfSelectedDevices = CopyMacAddressList(_macListOfSelectedDevices);
-            var ipAddressesOfDevicesWithActiveProtocols = new List<IPAddress>();
-            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out ipAddressesOfDevicesWithActiveProtocols);
+            CheckDevicesForActiveProtocols(macListOfSelectedDevices, out var ipAddressesOfDevicesWithActiveProtocols);
             var macAddressesOfDevicesNotAnswering = MacAddressesOfSelectedDevicesNotAnswering;
             if (macAddressesOfDevicesNotAnswering.Count > 0) {
                 ShowDeviceDidNotAnswerMessage(macAddressesOfDevicesNotAnswering);
