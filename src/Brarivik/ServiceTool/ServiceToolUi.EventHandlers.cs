@@ -104,13 +104,11 @@ namespace Brarivik.ServiceTool
 			// possible.
 			if (IsFactoryResetPossible())
 			{
-				ToolStripMenuItem toolStripMenuItem_CombinedFactoryReset = ToolStripMenuItem_CombinedFactoryReset;
-				toolStripMenuItem_CombinedFactoryReset.ToolTipText = toolStripMenuItem_CombinedFactoryReset.ToolTipText + Environment.NewLine + GetArgeeResetRemarkText(_macOfSelectedDevice);
+				ToolStripMenuItem_CombinedFactoryReset.ToolTipText += Environment.NewLine + GetArgeeResetRemarkText(_macOfSelectedDevice);
 			}
 			else if (IsLegacyFactoryResetPossible())
 			{
-				ToolStripMenuItem toolStripMenuItem_CombinedFactoryReset2 = ToolStripMenuItem_CombinedFactoryReset;
-				toolStripMenuItem_CombinedFactoryReset2.ToolTipText = toolStripMenuItem_CombinedFactoryReset2.ToolTipText + Environment.NewLine + _ipatHelpers.GetTranslation("A possibly running program will be removed.");
+				ToolStripMenuItem_CombinedFactoryReset.ToolTipText += Environment.NewLine + _ipatHelpers.GetTranslation("A possibly running program will be removed.");
 			}
 			toolStripMenuItem_AutoScan.Image = (_autoScanAfterStartup ? Resources.AutoScanActive : Resources.AutoScanInactive);
 			toolStripDropDownButton_Features.Visible = _hiddenFeatureMode;
@@ -332,7 +330,7 @@ namespace Brarivik.ServiceTool
 				// Opens a test form for the single focused device, using the IBTP communication
 				// bound to the network adapter through which that device was found; the dictionary
 				// lookup throws if no communication exists for that adapter.
-				IbtpTestForm ibtpTestForm = new IbtpTestForm(_macOfSelectedDevice, _ipatDeviceManager.GetIpAddress((object)_macOfSelectedDevice), _ibtpCommunicationManager.IbtpCommunications[_ipatDeviceManager.GetNetworkAdapterIp(_macOfSelectedDevice, true, false)]);
+				IbtpTestForm ibtpTestForm = new IbtpTestForm(_macOfSelectedDevice, _ipatDeviceManager.GetIpAddress(_macOfSelectedDevice), _ibtpCommunicationManager.IbtpCommunications[_ipatDeviceManager.GetNetworkAdapterIp(_macOfSelectedDevice, true, false)]);
 				ibtpTestForm.Show();
 			}
 		}

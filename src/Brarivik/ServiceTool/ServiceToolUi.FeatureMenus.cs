@@ -1,13 +1,11 @@
 using System;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using System.Collections.Concurrent;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Threading;
 using Microsoft.Win32;
 using System.Reflection;
-using System.Windows.Forms.PropertyGridInternal;
 using Brarivik.Protocols.Ibtp;
 using Brarivik.Protocols.Dcp;
 using Brarivik.Protocols.Dhcp.Server;
@@ -33,9 +31,9 @@ namespace Brarivik.ServiceTool
 			toolStripComboBox_IbtpOnOff.SelectedIndex = _ibtpScanEnabled ? 0 : 1;
 			toolStripComboBox_MtxpOnOff.SelectedIndex = _mtxpScanEnabled ? 0 : 1;
 			toolStripComboBox_DcpOnOff.SelectedIndex = _dcpScanEnabled ? 0 : 1;
-			toolStripComboBox_ArgeeOnOff.SelectedIndex = _argeeScanEnabled == true ? 0 : 1;
+			toolStripComboBox_ArgeeOnOff.SelectedIndex = _argeeScanEnabled ? 0 : 1;
 			toolStripComboBox_BeepOnOff.SelectedIndex = _beepScanEnabled ? 0 : 1;
-			toolStripComboBox_CheckFunctionAvailabilityOnOff.SelectedIndex = _checkFunctionAvailability == true ? 0 : 1;
+			toolStripComboBox_CheckFunctionAvailabilityOnOff.SelectedIndex = _checkFunctionAvailability ? 0 : 1;
 		}
 
 		private void toolStripComboBox_IbtpOnOff_SelectedIndexChanged(object sender, EventArgs e)
@@ -224,8 +222,7 @@ namespace Brarivik.ServiceTool
 		{
             // The setting is stored as an integer, 1 for checked and 0 for unchecked, and it is
             // saved at once so it persists even if the application later exits abnormally.
-            var checkWinPcap = checkWinPcapOnStartToolStripMenuItem.Checked ? 1 : 0;
-			Settings.Default.CheckWinPcap = checkWinPcap;
+			Settings.Default.CheckWinPcap = checkWinPcapOnStartToolStripMenuItem.Checked ? 1 : 0;
             Settings.Default.Save();
 		}
         #endregion Low level
