@@ -192,9 +192,9 @@ namespace Brarivik.ServiceTool
         {
             // HiddenColumns is a comma-separated list of column indexes, for example "10,13". A
             // column in that list keeps its width, so the user cannot drag it open.
-            var z = Settings.Default.HiddenColumns.Split(',').ToList();
+            var hiddenColumns = Settings.Default.HiddenColumns.Split(',').ToList();
 
-            if (z.Contains(e.ColumnIndex.ToString()))
+            if (hiddenColumns.Contains(e.ColumnIndex.ToString()))
             {
                 e.NewWidth = _listView.Columns[e.ColumnIndex].Width;
                 e.Cancel = true;
@@ -291,11 +291,10 @@ namespace Brarivik.ServiceTool
             {
                 if (InvokeRequired)
                 {
-                    var d = new MethodInvoker(delegate
+                    Invoke(new MethodInvoker(delegate
                     {
                         UpdateAllListViewItems();
-                    });
-                    Invoke(d);
+                    }));
                     return;
                 }
             }
@@ -465,7 +464,7 @@ namespace Brarivik.ServiceTool
             listViewItem.UseItemStyleForSubItems = false;
             ListViewItem.ListViewSubItem newSubItem;
 
-            var SelectionfontUnderline = _selectionFontUnderline ?? (_selectionFontUnderline = new Font(_listView.Font.FontFamily, _listView.Font.Size, FontStyle.Underline | FontStyle.Underline));
+            var SelectionfontUnderline = _selectionFontUnderline ?? (_selectionFontUnderline = new Font(_listView.Font.FontFamily, _listView.Font.Size, FontStyle.Underline));
 
             if (currentViewDevice.IsBrarivikDevice)
             {
@@ -560,7 +559,7 @@ namespace Brarivik.ServiceTool
 
                 else if (i == _columns["argee"].Id)
                 {
-                    // Format is [state] [aktive program version],..
+                    // Format is [state]: [program title], [locked]
                     listViewItem.SubItems.Add(currentViewDevice.Argee);
                 }
 
@@ -591,8 +590,8 @@ namespace Brarivik.ServiceTool
         {
             for (var i = 0; i <= _listView.Columns.Count - 1; i++)
             {
-                // Outside expert mode, the ARGEE and BEEP columns are not auto-sized. Every other
-                // column is auto-sized twice, once by each check.
+                // Outside expert mode, the ARGEE and BEEP columns are auto-sized once, by the other
+                // check. Every other column is auto-sized twice, once by each check.
                 if (this._expertMode || i != _columns["argee"].Id)
                 {
                     _listView.AutoResizeColumn(i, ColumnHeaderAutoResizeStyle.ColumnContent);
@@ -670,7 +669,7 @@ namespace Brarivik.ServiceTool
                 }
                 else
                 {
-                    // Set the column number that is to be _listViewColumnSorter. Default to ascending.
+                    // Set the column number that is to be sorted. Default to ascending.
                     _listViewColumnSorter.SortColumn = e.Column;
                     _listViewColumnSorter.Order = SortOrder.Ascending;
                 }
@@ -686,7 +685,7 @@ namespace Brarivik.ServiceTool
                 }
                 // The icon keys must exist in ImageList1, which is set as the list view's image
                 // list.
-                _listView.Columns[e.Column].ImageKey = Convert.ToString(_listViewColumnSorter.Order == SortOrder.Ascending ? "up.ico" : "down.ico");
+                _listView.Columns[e.Column].ImageKey = _listViewColumnSorter.Order == SortOrder.Ascending ? "up.ico" : "down.ico";
 
                 _listView.Sort();
 
@@ -830,8 +829,8 @@ namespace Brarivik.ServiceTool
                         // The check runs on a separate thread so it does not block the UI. The
                         // device is taken now, so a later change of selection does not change it.
                         var macOfSelectedDevice = _macOfSelectedDevice;
-                        var threadDcp = new Thread(() => CheckIfDeviceSupportsEthernetIpConfiguration(macOfSelectedDevice));
-                        threadDcp.Start();
+                        var eipCheckThread = new Thread(() => CheckIfDeviceSupportsEthernetIpConfiguration(macOfSelectedDevice));
+                        eipCheckThread.Start();
                     }
                 }
             }
@@ -855,13 +854,13 @@ namespace Brarivik.ServiceTool
             // UpdateListViewColumnsLanguage. A missing match gives null, which SetColumnVisibility
             // ignores.
             var colBeep = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("BEEP"));
-            var colMhzContext = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("ARGEE"));
+            var colArgee = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("ARGEE"));
             var colArgeeProgramVersion = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("Program version"));
             var colArgeeKernelVersion = GetColumnHeader(_listView.Columns, _ipatHelpers.GetTranslation("Kernel version"));
 
             var hiddenColumns = Settings.Default.HiddenColumns.Split(',').ToList();
 
-            var expertColumns = new List<ColumnHeader>() { colBeep, colMhzContext, colArgeeProgramVersion, colArgeeKernelVersion };
+            var expertColumns = new List<ColumnHeader>() { colBeep, colArgee, colArgeeProgramVersion, colArgeeKernelVersion };
             var allColumns = _listView.Columns.OfType<ColumnHeader>();
 
             var i = 0;
@@ -1016,18 +1015,18 @@ namespace Brarivik.ServiceTool
                 keys.Add("locked");
                 foreach (var key in keys)
                 {
-                    // Language 7 here means translating the English key words into that language's
-                    // text; for any other language, the language-7 text is turned back into the
-                    // English keys. The Replace calls work on substrings, so a key that appears
-                    // inside other text is replaced too.
+                    // For German, the English key words are translated into German text; for any
+                    // other language, the German text is turned back into the English keys. The
+                    // Replace calls work on substrings, so a key that appears inside other text is
+                    // replaced too.
                     if (_ipatHelpers._languageId == (int)LanguageIds.German)
                     {
-                        // Set MHzContext strings to English language
+                        // Translate the English key words into German.
                         item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, (int)LanguageIds.German));
                     }
                     else
                     {
-                        // Set MhzContext Strings to the current ipatHelpers
+                        // Turn the German text back into the English key words.
                         item.SubItems[_columns["argee"].Id].Text = item.SubItems[_columns["argee"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, (int)LanguageIds.German), key);
                     }
                 }
@@ -1044,12 +1043,12 @@ namespace Brarivik.ServiceTool
                 {
                     if (_ipatHelpers._languageId == (int)LanguageIds.German)
                     {
-                        // Set Strings to English language
+                        // Translate the English key words into German.
                         item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(key, _ipatHelpers.GetTranslation(key, (int)LanguageIds.German));
                     }
                     else
                     {
-                        // Set MhzContext Strings to the current ipatHelpers
+                        // Turn the German text back into the English key words.
                         item.SubItems[_columns["beep"].Id].Text = item.SubItems[_columns["beep"].Id].Text.Replace(_ipatHelpers.GetTranslation(key, (int)LanguageIds.German), key);
                     }
                 }
