@@ -35,12 +35,12 @@ namespace Brarivik.ServiceTool
 
 
         /// <summary>
-        /// ipat helper methods in separate dll.
+        /// IPAT helper methods (translations, address checks and the CSV import).
         /// </summary>
         private IpatHelpers _ipatHelpers = null;
 
         /// <summary>
-        /// For changing IP address of user-selected device.
+        /// IP address whose web page a double click opens (set when an IP cell is clicked).
         /// </summary>
         private string _webserverIpAddressString = "";
 
@@ -979,12 +979,12 @@ namespace Brarivik.ServiceTool
             if (_ibtpCommunicationManager.NumberOfIbtpCommunications == 0)
             {
                 // Show warning.
-                List<DcpStatus> list1 = new List<DcpStatus>
+                List<DcpStatus> statusList = new List<DcpStatus>
                 {
                     new DcpStatus("",_ipatHelpers.GetTranslation("No free network adapter found to scan for devices."), StatusSeverity.Error)
                 };
 
-                ReportDcpStatusCallback(list1);
+                ReportDcpStatusCallback(statusList);
 
                 _ibtpScanEnabled = false;
             }
@@ -1124,11 +1124,11 @@ namespace Brarivik.ServiceTool
                     // gets no job.
                     if (_mtxpScanManager.MtxpScans.ContainsKey(args.IbtpDevice.NetworkAdapterIp))
                     {
-                        MtxpScan relativeMtxpScan = _mtxpScanManager.MtxpScans[args.IbtpDevice.NetworkAdapterIp];
+                        MtxpScan mtxpScan = _mtxpScanManager.MtxpScans[args.IbtpDevice.NetworkAdapterIp];
 
                         // The job goes through the scheduler rather than being sent at once. This
                         // spaces out the requests when many devices are found together.
-                        _mtxpScanScheduler.AddJob(relativeMtxpScan, args.IbtpDevice.MacAddress, args.IbtpDevice.IpAddress);
+                        _mtxpScanScheduler.AddJob(mtxpScan, args.IbtpDevice.MacAddress, args.IbtpDevice.IpAddress);
                     }
                 }
             }
@@ -1233,16 +1233,16 @@ namespace Brarivik.ServiceTool
             Thread.Sleep(50);
 
             // Ask ARGEE kernel version.
-            Version argeeVersion_1;
-            argeeCommunication.TryGetArgeeKernelVersion(macAddress, ipAddress, out argeeVersion_1);
+            Version argeeKernelVersion;
+            argeeCommunication.TryGetArgeeKernelVersion(macAddress, ipAddress, out argeeKernelVersion);
 
             Thread.Sleep(50);
 
             // Ask ARGEE kernel version (of new devices).
-            Version argeeVersion_2;
+            Version argeeKernelVersionNew;
             // Both kernel-version requests are sent, so the version is read whichever of the two
             // request types the device supports.
-            argeeCommunication.TryGetArgeeKernelVersionNew(macAddress, ipAddress, out argeeVersion_2);
+            argeeCommunication.TryGetArgeeKernelVersionNew(macAddress, ipAddress, out argeeKernelVersionNew);
 
         }
 
