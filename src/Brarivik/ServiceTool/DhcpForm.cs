@@ -178,7 +178,7 @@ namespace Brarivik.ServiceTool
 				{
 					if (p.UnicastAddresses[i].Address.AddressFamily
 																  != AddressFamily.InterNetworkV6 &&
-						System.Net.IPAddress.TryParse(p.UnicastAddresses[i].Address.ToString(), out var x))
+						System.Net.IPAddress.TryParse(p.UnicastAddresses[i].Address.ToString(), out _))
 					{
 						var ip = p.UnicastAddresses[i].Address.ToString();
 						_log.Debug("Found network adapter with IP: " + n.Description + ", " + n.NetworkInterfaceType + ", " + ip + ", " + p.UnicastAddresses.Count);
@@ -208,8 +208,7 @@ namespace Brarivik.ServiceTool
 			if (!checkBox_LeaseTimeInfinite.Checked)
 			{
 				//Check if a valid number is entered
-				long trNum;
-				bool isValid = (long.TryParse(TextBox_LeaseTime.Text, out trNum)
+				bool isValid = (long.TryParse(TextBox_LeaseTime.Text, out _)
 												&& Convert.ToInt64(TextBox_LeaseTime.Text) >= 0
 												& Convert.ToInt64(TextBox_LeaseTime.Text) <= uint.MaxValue);
 				Button_WriteToDevice.Enabled = isValid;

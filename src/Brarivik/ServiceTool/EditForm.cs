@@ -147,7 +147,7 @@ namespace Brarivik.ServiceTool {
             groupBox_NameChange.Text = _ipathelpers.GetTranslation("Device name") + ":";
             Label_Mac.Text = _ipathelpers.GetTranslation("MAC address");
             // With several devices the entered address is the first of a range.
-            Label_Ip.Text = Convert.ToString((_ipConfigurationsOfSelectedDevices.Count == 1) ? _ipathelpers.GetTranslation("IP address") : _ipathelpers.GetTranslation("IP start address"));
+            Label_Ip.Text = (_ipConfigurationsOfSelectedDevices.Count == 1) ? _ipathelpers.GetTranslation("IP address") : _ipathelpers.GetTranslation("IP start address");
             Label_SubnetMask.Text = _ipathelpers.GetTranslation("Netmask");
             Label_Gateway.Text = _ipathelpers.GetTranslation("Gateway");
             Text = _ipathelpers.GetTranslation("Change device configuration");
@@ -167,7 +167,7 @@ namespace Brarivik.ServiceTool {
         }
 
         public void ButtonWriteClick() {
-            NewIpAddress = IPAddress.Parse(Convert.ToString(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text));
+            NewIpAddress = IPAddress.Parse(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text);
             NewSubnetMask = IPAddress.Parse(TextBox_SubnetMask.Text);
             NewGateway = IPAddress.Parse(TextBox_Gateway.Text);
 
@@ -406,7 +406,7 @@ namespace Brarivik.ServiceTool {
             }
 
             if ((textBox.AutoCompleteCustomSource.Count == 1) && (suggestedIPs.Count == 1) &&
-                suggestedIPs[0].Equals(IPAddress.Parse("0.0.0.0"))) {
+                suggestedIPs[0].Equals(IPAddress.Any)) {
                 textBox.AutoCompleteCustomSource.Add(fallbackValue);
             }
         }
@@ -433,8 +433,7 @@ namespace Brarivik.ServiceTool {
                 var ipConfigurations = new List<IpConfigurationDevice>();
                 if (_ipConfigurationsOfSelectedDevices.Count == 1) {
                     // Single device selection
-                    IpConfigurationDevice configuration;
-                    configuration = new IpConfigurationDevice();
+                    IpConfigurationDevice configuration = new IpConfigurationDevice();
                     configuration.Identifier = _ipConfigurationsOfSelectedDevices[0].Identifier;
                     configuration.MacAddress = _ipConfigurationsOfSelectedDevices[0].MacAddress;
                     if (TryToGetNewIpFromTextBoxes(out IPAddress newIpAddress)) {
@@ -488,7 +487,7 @@ namespace Brarivik.ServiceTool {
         /// </summary>
         private bool TryToGetNewIpFromTextBoxes(out IPAddress newIpAddress, uint increment) {
             newIpAddress = null;
-            if (IPAddress.TryParse(Convert.ToString(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text), out newIpAddress)) {
+            if (IPAddress.TryParse(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text, out newIpAddress)) {
                 if (increment > 0) {
                     byte[] ipAddressBytes = _ipathelpers.SwapIpByteArray(newIpAddress.GetAddressBytes());
                     uint addressAsValue = _ipathelpers.ByteArrayToUInt32(ipAddressBytes);
@@ -531,19 +530,19 @@ namespace Brarivik.ServiceTool {
             }
             return checkIpRange;
         }
-        private bool CheckIfSetOfIPsFitsInRange(out List<string> checkIpRangeErrorMessages) {
-            bool checkIpRange = true;
-            checkIpRangeErrorMessages = new List<string>();
+        private bool CheckIfSetOfIPsFitsInRange(out List<string> errorMessages) {
+            bool fitsInRange = true;
+            errorMessages = new List<string>();
             if (IPAddress.TryParse(TextBox_SubnetMask.Text, out IPAddress subnetMask)) {
                 if (TryToGetNewIpFromTextBoxes(out IPAddress ipBegin)) {
                     if (subnetMask.Equals(IPAddress.Parse("255.255.255.0")) &&
                         ipBegin.GetAddressBytes()[3] + _ipConfigurationsOfSelectedDevices.Count > 255) {
-                        checkIpRangeErrorMessages.Add(_ipathelpers.GetTranslation("Insufficient IP range."));
-                        checkIpRange = false;
+                        errorMessages.Add(_ipathelpers.GetTranslation("Insufficient IP range."));
+                        fitsInRange = false;
                     }
                 }
             }
-            return checkIpRange;
+            return fitsInRange;
         }
         private void TextBox_NewName_TextChanged(object sender, EventArgs e) {
             if(_formInitialized)
@@ -581,13 +580,13 @@ namespace Brarivik.ServiceTool {
 
             List<string> statusMessages = new List<string>();
             if (IsNameChanged) {
-                bool nameIsUnique = true;
-                // An empty name skips the uniqueness check and is allowed.
+                bool nameIsValid = true;
+                // An empty name skips the name check and is allowed.
                 if (TextBox_NewName.Text != "") {
-                    nameIsUnique = _ipathelpers.DcpNameCheck(TextBox_NewName.Text, out statusMessages);
+                    nameIsValid = _ipathelpers.DcpNameCheck(TextBox_NewName.Text, out statusMessages);
                 }
 
-                _isSubmitNameAllowed = string.IsNullOrEmpty(TextBox_NewName.Text) | nameIsUnique;
+                _isSubmitNameAllowed = string.IsNullOrEmpty(TextBox_NewName.Text) | nameIsValid;
 
             } else {
                 _isSubmitNameAllowed = true;
@@ -597,7 +596,7 @@ namespace Brarivik.ServiceTool {
                 _isSubmitIpAllowed = true;
                 string errorMessage = "";
                 // A non-empty error message blocks writing even when the helper returned true.
-                _isSubmitIpAllowed = _ipathelpers.IsNetworkConfigurationOk(Convert.ToString(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text), TextBox_SubnetMask.Text, TextBox_Gateway.Text, _ipConfigurationsOfSelectedDevices.Count, ref errorMessage);
+                _isSubmitIpAllowed = _ipathelpers.IsNetworkConfigurationOk(_isRotaryMode ? TextBox_Ip.Text + Label_LastIpSegment.Text : TextBox_Ip.Text, TextBox_SubnetMask.Text, TextBox_Gateway.Text, _ipConfigurationsOfSelectedDevices.Count, ref errorMessage);
                 if (errorMessage != "") {
                     statusMessages.Add(errorMessage);
                     _isSubmitIpAllowed = false;

@@ -327,11 +327,11 @@ namespace Brarivik.ServiceTool
                 // set them again.
                 if (iD.IsDhcpDevice)
                 {
-                    if (iD.IpAddress == null || iD.IpAddress.Equals(IPAddress.Parse("0.0.0.0")))
+                    if (iD.IpAddress == null || iD.IpAddress.Equals(IPAddress.Any))
                     {
-                        if (iD.Gateway == null || iD.Gateway.Equals(IPAddress.Parse("0.0.0.0")))
+                        if (iD.Gateway == null || iD.Gateway.Equals(IPAddress.Any))
                         {
-                            if (iD.SubNetMask == null || iD.SubNetMask.Equals(IPAddress.Parse("0.0.0.0")))
+                            if (iD.SubNetMask == null || iD.SubNetMask.Equals(IPAddress.Any))
                             {
                                 viewDevice.IpAddress = "0.0.0.0";
                                 viewDevice.Gateway = "0.0.0.0";
@@ -476,7 +476,7 @@ namespace Brarivik.ServiceTool
             viewDevice.NetworkAdapterIp = String.Join(", ", networkAdapterList);
 
             // The protocols are sorted so that the text does not depend on the order in which the
-            // protocols answered. For example, DHCP, DCP and Brarivik give "DCP, DHCP, Brarivik".
+            // protocols answered. For example, DHCP, DCP and Brarivik give "Brarivik, DCP, DHCP".
             protocolList.Sort();
             viewDevice.Protocol = String.Join(", ", protocolList);
 
@@ -822,7 +822,7 @@ namespace Brarivik.ServiceTool
         /// records appears once per record. The parameter is compared with BeepMasterMacAddress,
         /// not with Identifier.
         /// </summary>
-        internal List<PhysicalAddress> GetAllSlavesFromMaster(PhysicalAddress identifier)
+        internal List<PhysicalAddress> GetAllSlavesFromMaster(PhysicalAddress masterMacAddress)
         {
             List<IpatDevice> ipatDevices;
 
@@ -834,7 +834,7 @@ namespace Brarivik.ServiceTool
                     x != null && 
                     x.Identifier != null && 
                     x.BeepMasterMacAddress != null && 
-                    x.BeepMasterMacAddress.Equals(identifier)
+                    x.BeepMasterMacAddress.Equals(masterMacAddress)
                 ));
             }
 
