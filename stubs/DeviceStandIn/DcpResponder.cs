@@ -47,8 +47,8 @@ namespace DeviceStandIn
                         answer.Blocks[DcpFrame.NameOfStation] = DcpFrame.Text(device["name"]);
                         answer.Blocks[DcpFrame.TypeOfStation] = DcpFrame.Text(device["type"]);
                         var vendor = ushort.Parse(device["vendor"] == "" ? "0" : device["vendor"], NumberStyles.HexNumber);
-                        var id = device.Mac.GetAddressBytes();
-                        answer.Blocks[DcpFrame.DeviceId] = new[] { (byte)(vendor >> 8), (byte)vendor, id[4], id[5] };
+                        var mac = device.Mac.GetAddressBytes();
+                        answer.Blocks[DcpFrame.DeviceId] = new[] { (byte)(vendor >> 8), (byte)vendor, mac[4], mac[5] };
                     }
                     else if (request.ServiceId != DcpFrame.Set || !Set(device, request))
                     {

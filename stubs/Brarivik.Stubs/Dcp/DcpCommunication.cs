@@ -190,8 +190,7 @@ namespace Brarivik.Protocols.Dcp
                         }
                         try
                         {
-                            var client = new UdpClient(new IPEndPoint(address.Address, 0)) { EnableBroadcast = true };
-                            _clients[address.Address] = client;
+                            _clients[address.Address] = new UdpClient(new IPEndPoint(address.Address, 0)) { EnableBroadcast = true };
                         }
                         catch (SocketException e)
                         {

@@ -97,7 +97,7 @@ namespace Brarivik.Protocols.Dhcp.Server
         /// </summary>
         public static DhcpMessage Parse(byte[] data)
         {
-            if (data.Length < 241 || data[1] != 1 || data[2] != 6 || data[236] != 99 || data[237] != 130 || data[238] != 83 || data[239] != 99)
+            if (data.Length < 241 || data[1] != 1 || data[2] != 6 || data[236] != MagicCookie[0] || data[237] != MagicCookie[1] || data[238] != MagicCookie[2] || data[239] != MagicCookie[3])
             {
                 return null;
             }
