@@ -19,7 +19,7 @@ namespace Brarivik.ServiceTool
         public static IpatHelpers HelpersInstance { get; } = new IpatHelpers();
 
         /// <summary>
-        /// German, any other value = English.
+        /// LanguageIds.German selects German, any other value English.
         /// </summary>
         public int _languageId = (int)LanguageIds.English;
 
@@ -52,8 +52,8 @@ namespace Brarivik.ServiceTool
         }
 
         /// <summary>
-        /// Returns the German text for German, else the English text. A text without an
-        /// entry is returned unchanged.
+        /// Returns the German text when languageId is German, else the English text. A text
+        /// without an entry is returned unchanged.
         /// </summary>
         public string GetTranslation(string text, int languageId)
         {
