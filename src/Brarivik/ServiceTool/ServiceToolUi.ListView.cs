@@ -336,8 +336,9 @@ namespace Brarivik.ServiceTool
                 try
                 {
                     // Invoke blocks until the UI thread has run the delegate.
-                    // ObjectDisposedException is caught because the form may already be disposed
-                    // when a background thread reports a device.
+                    // InvalidOperationException (ObjectDisposedException among them) is caught because
+                    // the window handle may already be destroyed, or the form disposed, when a
+                    // background thread reports a device.
                     if (this != null)
                     {
                         Invoke(new MethodInvoker(delegate
@@ -351,9 +352,9 @@ namespace Brarivik.ServiceTool
                         }));
                     }
                 }
-                catch (ObjectDisposedException ex)
+                catch (InvalidOperationException ex)
                 {
-                    log.Error("ObjectDisposedException found");
+                    log.Error("InvalidOperationException found");
                     log.Error(ex.ToString());
                 }
             }
